@@ -16,12 +16,6 @@ using Garbera.Licensing;
 namespace Dordebex.PhotoStacker.PhotoStackerLib
 {
     /// <summary>
-    /// Signature for GenerateProgressChanged handlers; raised on the worker thread that runs
-    /// DoWork.
-    /// </summary>
-    public delegate void GenerateProgressChangedEvent(object sender, GenerateProgressChangedEventArgs e);
-
-    /// <summary>
     /// Carries one progress step. Image is a fresh clone of the canvas each time, so the receiver
     /// owns it and should dispose it.
     /// </summary>
@@ -144,7 +138,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
 
             // With a FREE license only the iTunes source may be used; any other source ends the
             // run at once with WorkCompleted raised and no image drawn.
-            if ((license == LicenseType.FREE) &&
+            if ((license == LicenseType.Free) &&
                 (m_PictureSourceSettings.SourceType != PictureSource.SourceType.iTunes))
             {
                 log.Info("Aborting generation - source not allowed by license");
@@ -192,7 +186,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
                     rii = m_ImageManager.GetNextImage(info);
                     if (rii != null)
                     {
-                        picture = rii.image;
+                        picture = (Bitmap)rii.image;
                         log.Debug("got an image: " + rii.data);
                     }
                     // When an image is found, its real size replaces the slot size, so the
@@ -209,9 +203,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
                 Matrix matrix = new Matrix();
                 matrix.Rotate(info.Rotation, MatrixOrder.Append);
                 matrix.Translate(info.X + width / 2, info.Y + height / 2, MatrixOrder.Append);
-                // The rectangle starts at (-width, -height), which puts it up and to the left of
-                // the translated point instead of centred on it.
-                Rectangle rectangle = new Rectangle(-width, -height, width, height);
+                // The rectangle is centred on the translated point, so the picture turns about
+                // its own centre and its unturned corner lands on the slot's X and Y.
+                Rectangle rectangle = new Rectangle(-width / 2, -height / 2, width, height);
 
                 // The cacher stores the same transform and rectangle used for drawing, along with
                 // the image's data.

@@ -5,7 +5,6 @@ using Dordebex.PhotoStacker.PhotoStackerLib.Properties;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
 using log4net;
 using Garbera.Licensing;
-using Garbera.Util.String;
 
 namespace Dordebex.PhotoStacker.PhotoStackerLib
 {

@@ -15,13 +15,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
         private Constants()
         {
             // The special folder path has no trailing slash, so USER_SUBFOLDER starts with a
-            // backslash. Every path built from it ends in a backslash, so file names are added
+            // slash. Every path built from it ends in a slash, so file names are added
             // straight on.
             m_UserFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
                                     + USER_SUBFOLDER;
-            // A backslash is added so the exe folder matches the user folder and subfolder names
+            // A slash is added so the exe folder matches the user folder and subfolder names
             // join on directly.
-            m_ExeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
+            m_ExeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "/";
             // Picasa's cache folder is not created here, unlike the others.
             if (!Directory.Exists(LocalCachePath))
             {
@@ -46,13 +46,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
             return m_Instance;
         }
 
-        private const string USER_SUBFOLDER = @"\Dordebex\PhotoStacker\";
-        private const string CACHE_SUBFOLDER = @"Cache\";
-        private const string ITUNES_CACHE_SUBFOLDER = @"iTunes\";
-        private const string LOCAL_CACHE_SUBFOLDER = @"Local\";
-        private const string FLICKR_CACHE_SUBFOLDER = @"Flickr\";
-        private const string PICASA_CACHE_SUBFOLDER = @"Picasa\";
-        private const string TILE_STORAGE_SUBFOLDER = @"Tiles\";
+        private const string USER_SUBFOLDER = @"/Dordebex/PhotoStacker/";
+        private const string CACHE_SUBFOLDER = @"Cache/";
+        private const string ITUNES_CACHE_SUBFOLDER = @"iTunes/";
+        private const string LOCAL_CACHE_SUBFOLDER = @"Local/";
+        private const string FLICKR_CACHE_SUBFOLDER = @"Flickr/";
+        private const string PICASA_CACHE_SUBFOLDER = @"Picasa/";
+        private const string TILE_STORAGE_SUBFOLDER = @"Tiles/";
         private const string ITUNES_EXCLUDED_ART_FILENAME = "excluded_album_art.txt";
         private const string FLICKR_EXCLUDED_PICTURES_FILENAME = "excluded_flickr_pictures.txt";
         private const string PICASA_EXCLUDED_PICTURES_FILENAME = "excluded_picasa_pictures.txt";

@@ -24,10 +24,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
         public void Setup(PictureSourceSettings settings) {
             this.settings = settings;
             // The cache folder is one per source type and search words, e.g.
-            // root\SourceType\Keywords, so changing either points the dialog at a different
+            // root/SourceType/Keywords, so changing either points the dialog at a different
             // folder.
-            flickrCachePath = PhotoStackerController.GetConstants().FlickrCachePath + "\\"
-                + settings.FlickrSourceSettings.SourceType + "\\"
+            flickrCachePath = PhotoStackerController.GetConstants().FlickrCachePath + "/"
+                + settings.FlickrSourceSettings.SourceType + "/"
                 + settings.FlickrSourceSettings.Keywords;
 
             // The excluded pictures file comes from one constant, not from the source type or

@@ -24,10 +24,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
         public void Setup(PictureSourceSettings settings) {
             this.settings = settings;
             // The cache folder is one per source type and search words, e.g.
-            // root\SourceType\Keywords, so changing either points the dialog at a different
+            // root/SourceType/Keywords, so changing either points the dialog at a different
             // folder.
-            picasaCachePath = PhotoStackerController.GetConstants().PicasaCachePath + "\\"
-                + settings.PicasaSourceSettings.SourceType + "\\"
+            picasaCachePath = PhotoStackerController.GetConstants().PicasaCachePath + "/"
+                + settings.PicasaSourceSettings.SourceType + "/"
                 + settings.PicasaSourceSettings.Keywords;
 
             // The excluded pictures file comes from one constant, not from the source type or

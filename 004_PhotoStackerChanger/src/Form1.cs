@@ -6,7 +6,6 @@ using System.Diagnostics;
 using Dordebex.PhotoStacker.PhotoStackerLib;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
 using Garbera.Util;
-using Garbera.Windows;
 
 namespace PhotoStackerChanger
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using log4net;
 using Garbera.Licensing;
 using Garbera.Util;
-using Garbera.Windows;
 
 namespace PhotoStackerChanger
 {

@@ -111,7 +111,7 @@ namespace PhotoStackerChanger
          BackgroundSettings backgroundSettings = (BackgroundSettings) PhotoStackerController.LoadSettings( SettingsType.Background );
          // timerSettings is non-null here, because the timer only exists when these settings
          // loaded.
-         if( this.timerSettings.SettingsUse == TimerSettings.SettingsUseType.SaveSettings )
+         if( this.timerSettings.SettingsUse == TimerSettings.SettingsUseType.MostRecent )
          {
             log.Debug( "Using most recent saved settings" );
             arrangementSettings = (ArrangementSettings) PhotoStackerController.LoadSettings( SettingsType.Arrangement );
@@ -177,17 +177,17 @@ namespace PhotoStackerChanger
 
             // Setting up the ArrangementSettings
             arrangementSettings = new ArrangementSettings();
-            // 0 gives Random and 1 gives Tiled, each with an even chance.
+            // 0 gives Scattered and 1 gives Tiled, each with an even chance.
             int layout = rand.Next( 0, 2 );
             if( layout == 0 )
-               arrangementSettings.LayoutStyle = Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Random;
+               arrangementSettings.LayoutStyle = Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Scattered;
             else
                arrangementSettings.LayoutStyle = Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Tiled;
 
             // Setting up the ArrangementSettings
             int availableCount;
             availableCount = PhotoStackerController.GetImageManager().GetAvailableImageCount();
-            if ( pictureSettings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.CacheImage )
+            if ( pictureSettings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr || pictureSettings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa )
                availableCount = PhotoStackerController.GetImageManager().GetAvailableCachedCount();
             // Caps the picture count at 200 however many images are available.
             if ( availableCount > 200 )
@@ -200,7 +200,7 @@ namespace PhotoStackerChanger
 
             if ( arrangementSettings.LayoutStyle == Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Tiled )
             {
-               // Tiled layouts take their size from the count; random layouts use 100 to 240.
+               // Tiled layouts take their size from the count; scattered layouts use 100 to 240.
                arrangementSettings.PictureSize = ArrangementSettings.GetTiledPictureSizeFromCount( pictureCount );
             }
             else

@@ -81,14 +81,14 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
             List<string> parsedKeywords = KeywordParser.ParseKeywords(keywords);
             // Tags is the fallback for any source type not matched below.
-            string containingDir = "Tags\\";
+            string containingDir = "Tags/";
             switch (m_FlickrSettings.SourceType)
             {
                 case FlickrSourceType.Groups:
-                    containingDir = "Groups\\";
+                    containingDir = "Groups/";
                     break;
                 case FlickrSourceType.People:
-                    containingDir = "People\\";
+                    containingDir = "People/";
                     break;
             }
 
@@ -214,7 +214,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                     // The folder is named from the full keyword, including any %
                                     // part, which keeps set-limited searches in a folder of their
                                     // own.
-                                    m_PhotoCollections.Add("People\\" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(user, "_"), photos);
+                                    m_PhotoCollections.Add("People/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(user, "_"), photos);
                                 }
                             }
                         }
@@ -250,7 +250,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
                                 if (photos == null) break;
 
-                                m_PhotoCollections.Add("Groups\\" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(group, "_"), photos);
+                                m_PhotoCollections.Add("Groups/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(group, "_"), photos);
                                 break;
                             }
                         }
@@ -277,7 +277,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
                     if (searchResults2 != null)
                     {
-                        m_PhotoCollections.Add("Tags\\" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), searchResults2);
+                        m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), searchResults2);
                     }
                     
                     break;
@@ -290,7 +290,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 // photos actually downloaded.
                 m_TotalPhotos += m_PhotoCollections[key].TotalPhotos;
 
-                FlickrDownloader downloader = new FlickrDownloader(cachePath + key + "\\", m_PhotoCollections[key]);
+                FlickrDownloader downloader = new FlickrDownloader(cachePath + key + "/", m_PhotoCollections[key]);
                 m_Downloaders.Add(downloader);
             }
 
@@ -433,7 +433,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             m_PhotoCollections.Keys.CopyTo(keys, 0);
             for (int i = 0; i < keys.Length; i++)
             {
-                keys[i] = cachePath + keys[i] + "\\";
+                keys[i] = cachePath + keys[i] + "/";
             }
 
             List<string> files = LoadAvailableFilenames(keys, SearchOption.TopDirectoryOnly);
@@ -466,7 +466,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             string shortName = Path.GetFileNameWithoutExtension(filename);
             // Metadata lives in a "meta" folder next to the image, named after the image with an
             // .xml extension.
-            string metapath = Path.Combine(directory, "meta\\");
+            string metapath = Path.Combine(directory, "meta/");
             metapath = Path.Combine(metapath, shortName + ".xml");
             
             log.Debug("looking for meta file: " + metapath);

@@ -108,7 +108,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             Graphics gfx = Graphics.FromImage(decorated);
             gfx.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             gfx.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-            ImageTools.DrawDropShadow(gfx, Color.Black, Color.Transparent, new Point(shadow, shadow), new Size(width, height), 0.8f, ShadowStyle.Soft);
+            ImageTools.DrawDropShadow(gfx, Color.Black, Color.Transparent, new Point(shadow, shadow), new Size(width, height), 0.8f, ShadowStyle.SoftSquare);
             gfx.DrawImage(scaled, 2, 2, width, height);
             scaled.Dispose();
 

@@ -160,11 +160,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             List<string> keywordList = KeywordParser.ParseKeywords(keywords);
 
             // Keys must match what SearchPicasa produces or the cached files will not be found.
-            string subFolder = "Tags\\";
+            string subFolder = "Tags/";
             PicasaSourceType searchType = m_PicasaSettings.SourceType;
             if (searchType == PicasaSourceType.People)
             {
-                subFolder = "People\\";
+                subFolder = "People/";
             }
 
             foreach (string keyword in keywordList)
@@ -238,7 +238,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                             {
                                 // An unknown user only loses that user's folder; a duplicate user
                                 // name would throw from Add.
-                                m_PhotoCollections.Add("People\\"
+                                m_PhotoCollections.Add("People/"
                                   + Garbera.Util.Files.FileSystemFunctions.ReplaceIllegalFilenameCharacters(keyword, "_"), photos);
                             }
                         }
@@ -287,7 +287,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     {
                         // All tags go into a single folder named after the full keyword string,
                         // not one per tag.
-                        m_PhotoCollections.Add("Tags\\" +
+                        m_PhotoCollections.Add("Tags/" +
                         Garbera.Util.Files.FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"),
                         tagPhotos);
                     }
@@ -298,7 +298,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             foreach (string key in m_PhotoCollections.Keys)
             {
                 // Downloaders are only created here; DoWork starts them.
-                PicasaDownloader downloader = new PicasaDownloader(cachePath + key + "\\", m_PhotoCollections[key]);
+                PicasaDownloader downloader = new PicasaDownloader(cachePath + key + "/", m_PhotoCollections[key]);
                 m_Downloaders.Add(downloader);
             }
         }
@@ -426,7 +426,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
             for(int x = 0; x< directories.Length; x++)
             {
-                directories[x] = this.cachePath + directories[x] + "\\";
+                directories[x] = this.cachePath + directories[x] + "/";
             }
 
             //don't do recursive searches, especially not on large collections because we'll always
@@ -465,7 +465,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             string pictureName = Path.GetFileNameWithoutExtension(filename);
 
 
-            string metadataPath = Path.Combine(directoryName, "meta\\");
+            string metadataPath = Path.Combine(directoryName, "meta/");
             metadataPath = Path.Combine(metadataPath, pictureName + ".xml");
 
             log.Debug("looking for meta file: " + metadataPath);

@@ -272,7 +272,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     ImageInfo ii;
                     m_CachedImageInfo.TryGetValue(keys[i], out ii);
                     string cachedFilename = ii.CacheFilename;
-                    string fullFilename = cachePath + @"\" + cachedFilename;
+                    string fullFilename = cachePath + @"/" + cachedFilename;
                     try
                     {
                         File.Delete(fullFilename);

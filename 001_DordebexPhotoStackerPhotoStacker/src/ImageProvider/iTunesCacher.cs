@@ -8,7 +8,6 @@ using Dordebex.PhotoStacker.PhotoStackerLib.Arrangement;
 using Dordebex.PhotoStacker.PhotoStackerLib.PictureSource;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
 using Dordebex.Util.Imaging;
-using Dordebex.Util.Threading;
 using Garbera.Util.Files;
 using iTunesLib;
 using System.Drawing.Imaging;
@@ -308,7 +307,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                             // Releasing is attempted even after a failed save;
                                             // errors are swallowed so one bad artwork does not
                                             // stop the walk.
-                                            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(artwork);
+                                            ReleaseComObject(artwork);
                                         }
                                         catch
                                         {
@@ -316,21 +315,21 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                     }
                                 }
                                 // Done with the artwork collection
-                                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(artworkCollection);
+                                ReleaseComObject(artworkCollection);
                             }
                         }
                         // Done with the track
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(track);
+                        ReleaseComObject(track);
                     }
                 }
 
                 // Release track collection object
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(sourcePlaylist);
+                ReleaseComObject(sourcePlaylist);
                 // The playlist and collection are released only on the normal path; a COMException
                 // above skips these releases.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(trackCollection);
+                ReleaseComObject(trackCollection);
                 // Release iTunes object
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(app);
+                ReleaseComObject(app);
             }
             catch (System.Runtime.InteropServices.COMException ce)
             {
@@ -445,6 +444,17 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             }
 
             return (finalAlbums);
+        }
+
+        /// <summary>
+        /// Releases an iTunes object; only a COM object has anything to release.
+        /// </summary>
+        private static void ReleaseComObject(object o)
+        {
+            if (o != null && System.Runtime.InteropServices.Marshal.IsComObject(o))
+            {
+                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(o);
+            }
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ namespace Garbera.Util.Threading
     /// <summary>
     /// Only status changes carry data; the other four pass plain EventArgs.
     /// </summary>
-    public delegate void StatusChangedEvent(object sender, StatusChangedEventArgs e);
     public delegate void WorkCompleteEvent(object sender, EventArgs e);
     public delegate void WorkStartedEvent(object sender, EventArgs e);
     public delegate void WorkStoppedEvent(object sender, EventArgs e);

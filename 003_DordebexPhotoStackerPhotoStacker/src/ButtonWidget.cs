@@ -16,7 +16,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
     {
         private Image m_WidgetHoverImage;
         private Image m_WidgetClickImage;
-        private string m_Text;
+        private string m_Text = "";
         private bool isClicked;
         private float hoverOpacity;
         private float normalOpacity = 1f;

@@ -171,7 +171,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
                     new Point(xPos + 10, yPos + 10),
                     photoClickRectangle.Size,
                     .9f,
-                    ShadowStyle.smooth);
+                    ShadowStyle.SoftRounded);
 
                 e.Graphics.DrawImage(m_Photo, photoClickRectangle);
 

@@ -11,14 +11,11 @@ using Dordebex.Util.Imaging;
 using Dordebex.PhotoStacker.PhotoStackerGUI.Properties;
 using Dordebex.PhotoStacker.PhotoStackerLib;
 using Dordebex.PhotoStacker.PhotoStackerLib.Arrangement;
-using Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.Shapes;
-using Dordebex.PhotoStacker.PhotoStackerLib.Imaging;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
 using log4net;
 using Garbera.Licensing;
 using Garbera.Util;
 using Garbera.Util.Threading;
-using Garbera.Util.Windows;
 
 namespace Dordebex.PhotoStacker.PhotoStackerGUI
 {
@@ -144,7 +141,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             SlideWidgetsLeft();
             log.Debug("Form loaded");
 
-            UserSettings settings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.Display);
+            UserSettings settings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.User);
             if( !settings.HasSeenInitialHelp )
             {
                 showInitialHelp = true;
@@ -164,7 +161,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
             // load settings, check how long since user was prompted to purchase pro.
 
-            UserSettings settings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.Display);
+            UserSettings settings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.User);
             DateTime now = DateTime.Now;
 
             if( licenseType == LicenseType.Unlicensed )
@@ -582,7 +579,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             TimerSettings timerSettings = (TimerSettings)PhotoStackerController.LoadSettings(SettingsType.Timer);
             timerWidget1.LoadSettings(timerSettings);
 
-            UserSettings displaySettings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.Display);
+            UserSettings displaySettings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.User);
             userSettingsWidget1.LoadSettings(displaySettings);
 
             arrangementWidget1.AddWidgetListener(pictureSourceWidget1);
@@ -861,7 +858,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             // user has bothered to generate desktop image already, so we just need to copy it to desktop
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                UserConstants constants = PhotoStackerController.GetConstants();
+                Constants constants = PhotoStackerController.GetConstants();
                 string desktopImage = Path.Combine(constants.UserFolder, "desktop.jpg");
                 if (File.Exists(desktopImage))
                 {
@@ -1008,7 +1005,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             this.progressbar.Name = "progressbar";
             this.progressbar.Size = new System.Drawing.Size(505, 10);
             this.progressbar.TabIndex = 22;
-            this.progressbar.Value = 0F;
+            this.progressbar.Value = 0;
             // 
             // lblStatus
             // 

@@ -11,11 +11,7 @@ using System.Security.Principal;
 using log4net;
 
 using Dordebex.PhotoStacker.PhotoStackerLib;
-using Dordebex.PhotoStacker.PhotoStackerLib.LocalSource;
-using Dordebex.PhotoStacker.PhotoStackerLib.iTunesSource;
-using Dordebex.PhotoStacker.PhotoStackerLib.Utility;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
-using Dordebex.PhotoStacker.PhotoStackerLib.PhotoInfo;
 using Dordebex.PhotoStacker.PhotoStackerLib.PictureSource;
 
 using Garbera.Util.Web;
@@ -186,7 +182,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             string folderName = m_Settings.LocalSourceSettings.SourcePath;
             // Shows at most MAX_DISPLAYED_PATH_CHARACTERS (26) characters of the path. The full
             // path stays in the settings.
-            txtLocalFolder.Text = Util.GetTruncatedFolderName(folderName, MAX_DISPLAYED_PATH_CHARACTERS);
+            txtLocalFolder.Text = PhotoStackerLib.Utility.Util.GetTruncatedFolderName(folderName, MAX_DISPLAYED_PATH_CHARACTERS);
 
             // iTunes stuff
             chkIncludeCDCase.Checked = m_Settings.iTunesSourceSettings.IncludeCdCase;
@@ -915,7 +911,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             if (fld.ShowDialog() == DialogResult.OK)
             {
                 m_Settings.LocalSourceSettings.SourcePath = fld.SelectedPath;
-                txtLocalFolder.Text = Util.GetTruncatedFolderName(fld.SelectedPath, MAX_DISPLAYED_PATH_CHARACTERS);
+                txtLocalFolder.Text = PhotoStackerLib.Utility.Util.GetTruncatedFolderName(fld.SelectedPath, MAX_DISPLAYED_PATH_CHARACTERS);
                 SetDataChanged();
             }
         }

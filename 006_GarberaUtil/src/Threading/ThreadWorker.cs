@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Threading;
+using log4net;
 
 namespace Garbera.Util.Threading
 {
@@ -10,6 +12,8 @@ namespace Garbera.Util.Threading
 	/// </summary>
 	public abstract class ThreadWorker
 	{
+		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
 		private Thread m_Thread;
 		private volatile bool m_IsRunning;
 		protected volatile bool stopThread;
@@ -41,11 +45,18 @@ namespace Garbera.Util.Threading
 			m_Thread.Start();
 		}
 
+		/// <summary>
+		/// An exception that ends DoWork is logged; it does not end the program.
+		/// </summary>
 		private void Run()
 		{
 			try
 			{
 				DoWork();
+			}
+			catch (Exception ex)
+			{
+				log.Error(GetType().Name + " work failed", ex);
 			}
 			finally
 			{

@@ -245,7 +245,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
                 int progress = (int)((((float)i) / ((float)maxPictureCount)) * 100);
                 RaiseGenerateProgressChanged(progress,
                                             "Drawing image " + (i + 1) + " of " + maxPictureCount,
-                                            (Bitmap)bitmap.Clone(),
+                                            new Bitmap(bitmap),
                                             false);
             }
 
@@ -255,7 +255,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
             {
                 RaiseGenerateProgressChanged(0,
                                         "",
-                                        (Bitmap)bitmap.Clone(),
+                                        new Bitmap(bitmap),
                                         true);
                 // The BMP is the file handed to the desktop; a JPEG copy is written next to it
                 // under the same name.

@@ -38,6 +38,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			headerLabel.ForeColor = System.Drawing.Color.White;
 			
 			this.Controls.Add(headerLabel);
+
+			// The header tells what the widget is for, and a click on it opens the widget's help
+			// page.
+			helpToolTip = new ToolTip();
+			helpToolTip.SetToolTip(headerLabel, HelpProvider.GetHelpMessage(this));
+			headerLabel.Cursor = Cursors.Help;
+			headerLabel.Click += new System.EventHandler(headerLabel_Click);
 			
 			
 			// The notice sits just under the header, at y = 8 + 24 = 32, inset 10 pixels on each
@@ -59,6 +66,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 		
 		
 		private Label headerLabel;
+		
+		
+		private ToolTip helpToolTip;
 		
 		
 		private Label disabledLabel;
@@ -139,6 +149,12 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 		protected bool getLicenseEnabled()
 		{
 			return licenseEnabled;
+		}
+		
+		
+		private void headerLabel_Click(object sender, EventArgs e)
+		{
+			HelpProvider.LaunchWidgetHelp(this);
 		}
 		
 		

@@ -110,6 +110,8 @@ namespace PhotoStacker.Tests
             TestSupport.WaitUntil(() => Library.CachedCount() == 3, 30);
             Assert.Equal(new[] { "alice" }, people.FlickrSourceSettings.People);
             string folder = Path.Combine(Library.C.FlickrCachePath, "People", "alice");
+            // The thumbnail and then the metadata follow each download.
+            TestSupport.WaitUntil(() => File.Exists(Path.Combine(folder, "meta", "city_night.xml")), 30);
             Assert.True(File.Exists(Path.Combine(folder, "thumbs", "city_night.jpg")));
             FlickrMetadata meta = FlickrMetadata.Deserialize(Path.Combine(folder, "meta", "city_night.xml"));
             Assert.Equal("alice", meta.User);
@@ -155,6 +157,7 @@ namespace PhotoStacker.Tests
             TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
             Assert.Equal(2, PhotoStackerController.GetImageManager().GetAvailableImageCount());
             string folder = Path.Combine(Library.C.PicasaCachePath, "People", "bob");
+            TestSupport.WaitUntil(() => File.Exists(Path.Combine(folder, "meta", "old_forest.xml")), 30);
             Assert.True(File.Exists(Path.Combine(folder, "thumbs", "old_forest.jpg")));
             PicasaMetadata meta = PicasaMetadata.Deserialize(Path.Combine(folder, "meta", "old_forest.xml"));
             Assert.Equal("bob", meta.User);

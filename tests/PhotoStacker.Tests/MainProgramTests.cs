@@ -20,6 +20,14 @@ namespace PhotoStacker.Tests
             return Gui.Get<Control>(form, name);
         }
 
+        /// <summary>
+        /// Waits for the metadata that the cachers write after each picture and its thumbnail.
+        /// </summary>
+        private static void WaitForFiles(string folder, int count)
+        {
+            TestSupport.WaitUntil(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == count, 30);
+        }
+
         private static T Load<T>(SettingsType type) where T : SettingsBase
         {
             return (T)PhotoStackerController.LoadSettings(type);
@@ -120,6 +128,7 @@ namespace PhotoStacker.Tests
                 Control widget = Widget(form, "pictureSourceWidget1");
                 Gui.Get<ComboBox>(widget, "cboPictureSource").SelectedIndex = 1;
                 TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
+                WaitForFiles(Path.Combine(Library.C.iTunesCachePath, "meta"), 2);
                 Assert.True(Load<UserSettings>(SettingsType.User).HasRunITunes);
 
                 List<string> shown = new List<string>();
@@ -154,6 +163,7 @@ namespace PhotoStacker.Tests
                 Gui.Click(widget, "btnUpdateFlickr_Click");
                 Assert.Equal("3 pictures at Flickr", Gui.Get<Label>(widget, "lblPictureCount").Text);
                 TestSupport.WaitUntil(() => Library.CachedCount() == 3, 30);
+                WaitForFiles(Path.Combine(Library.C.FlickrCachePath, "People", "alice", "meta"), 3);
 
                 Gui.OnNextDialog(dialog =>
                 {
@@ -185,6 +195,7 @@ namespace PhotoStacker.Tests
                 Gui.Click(widget, "BtnUpdatePicasaClick");
                 Assert.Equal("2 pictures at Picasa", Gui.Get<Label>(widget, "lblPictureCount").Text);
                 TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
+                WaitForFiles(Path.Combine(Library.C.PicasaCachePath, "Tags", "lake", "meta"), 2);
 
                 Gui.OnNextDialog(dialog =>
                 {

@@ -11,6 +11,7 @@ using System.Security.Principal;
 using log4net;
 
 using Dordebex.PhotoStacker.PhotoStackerLib;
+using Dordebex.PhotoStacker.PhotoStackerLib.Utility;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
 using Dordebex.PhotoStacker.PhotoStackerLib.PictureSource;
 

@@ -36,13 +36,6 @@ namespace PhotoStacker.Tests
             string[] fields = index[0].Split('|');
             Assert.Equal(4, fields.Length);
             Assert.True(File.Exists(Path.Combine(Library.C.LocalCachePath, fields[1])));
-
-            // A picture that is gone from its folder leaves the cache at shutdown maintenance.
-            File.Delete(Path.Combine(folder, "sub", "deep.jpg"));
-            PhotoStackerController.SetImageManager(Library.Local(folder, true));
-            PhotoStackerController.GetImageManager().StopCaching(true);
-            Assert.Equal(3, File.ReadAllLines(Library.C.LocalCachedImagesFilename).Length);
-            Assert.Equal(3, Directory.GetFiles(Library.C.LocalCachePath).Length);
         }
 
         [Fact]

@@ -192,9 +192,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			// 
 			this.linkStartStop.BackColor = Color.Transparent;
 			this.linkStartStop.LinkColor = Color.White;
-			this.linkStartStop.Location = new Point(20, 162);
-			this.linkStartStop.Size = new Size(173, 16);
-			this.linkStartStop.TextAlign = ContentAlignment.MiddleCenter;
+			this.linkStartStop.AutoSize = true;
+			this.linkStartStop.Location = new Point(56, 162);
 			this.linkStartStop.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkStartStop_LinkClicked);
 			// 
 			// TimerWidget

@@ -237,8 +237,12 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
                     Pen pen = new Pen(Color.FromArgb(220, randomColor), 1);
                     graphics.FillRectangle(brush, rectangle);
                     graphics.DrawRectangle(pen, rectangle);
+                    brush.Dispose();
+                    pen.Dispose();
                 }
                 graphics.Restore(containerState);
+                // The cacher keeps its own copy of the transform.
+                matrix.Dispose();
 
                 // The percent uses i before the picture is counted, so the loop reports 0 to just
                 // under 100; for example i=9 of 10 gives 90.
@@ -264,6 +268,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
                 bitmap.Save(fn.Replace(".bmp", ".jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
                 DesktopSetter.SetWallpaper(fn);
             }
+            graphics.Dispose();
+            bitmap.Dispose();
             log.Info("BackgroundGenerator work done");
             RaiseWorkCompleted();
         }
@@ -364,6 +370,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib
                     graphics.FillRectangle(Brushes.Black, rectangle);
                     break;
             }
+            graphics.Dispose();
             return bitmap;
         }
 

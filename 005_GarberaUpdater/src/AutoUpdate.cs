@@ -39,7 +39,7 @@ namespace Garbera.Updater
             // we're replace . with _ because .net incorrectly reads two consecutive dots "..".
             string remoteVersionNumber = currentVersionNumber.Replace(".", "_");
 
-            string baseUpdateUrl =  "http://updates.example/Update.aspx?";
+            string baseUpdateUrl =  "https://updates.example/Update.aspx?";
 
             string remoteUpdateFileUrl = baseUpdateUrl + remoteProductName + "&" +
                 installTicks + "&" + userID + "&" + remoteVersionNumber + "&" + downloadSource;

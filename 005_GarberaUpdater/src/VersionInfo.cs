@@ -89,10 +89,13 @@ namespace Garbera.Updater
 
             int firstIndexOfDelim = m_Version.IndexOf(VERSION_DELIMITER);
             int secondIndexOfDelim = m_Version.IndexOf(VERSION_DELIMITER, firstIndexOfDelim + 1);
+            // a major.minor version has no increment part: it counts as 0
+            if (secondIndexOfDelim < 0)
+                secondIndexOfDelim = endPos;
 
             m_MajorVersion = int.Parse(m_Version.Substring(0, firstIndexOfDelim));
             m_MinorVersion = int.Parse(m_Version.Substring(firstIndexOfDelim + 1, secondIndexOfDelim - firstIndexOfDelim - 1));
-            m_Increment = int.Parse(m_Version.Substring(secondIndexOfDelim + 1, endPos - secondIndexOfDelim - 1));
+            m_Increment = secondIndexOfDelim < endPos ? int.Parse(m_Version.Substring(secondIndexOfDelim + 1, endPos - secondIndexOfDelim - 1)) : 0;
         }
 
         #region Serialize / Deserialize
@@ -146,7 +149,7 @@ namespace Garbera.Updater
 
             try
             {
-                if (filename.StartsWith("http://"))
+                if (filename.StartsWith("http://") || filename.StartsWith("https://"))
                 {
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(filename);
                     HttpWebResponse response = (HttpWebResponse)request.GetResponse();

@@ -48,6 +48,12 @@ namespace PhotoStacker.Tests
             PhotoStackerController.SetImageManager(Library.Local(Library.PictureFolder(0), false));
             Assert.Equal(0, Library.CachedCount());
             Assert.Throws<InvalidOperationException>(() => PhotoStackerController.GetImageManager().GetNextImage(new Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.ArrangementInfo(0, 0, 10, 10)));
+
+            // A file that is no picture gives no image rather than an error.
+            string broken = TestSupport.NewFolder("broken");
+            File.WriteAllText(Path.Combine(broken, "broken.jpg"), "not a picture");
+            PhotoStackerController.SetImageManager(Library.Local(broken, false));
+            Assert.Null(PhotoStackerController.GetImageManager().GetNextImage(new Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.ArrangementInfo(0, 0, 10, 10)));
         }
 
         [Fact]
@@ -114,6 +120,11 @@ namespace PhotoStacker.Tests
             PhotoStackerController.SetImageManager(Flickr(FlickrSourceType.People, "alice%Holidays"), true);
             TestSupport.WaitUntil(() => Library.CachedCount() == 1, 30);
 
+            // A download that is no picture leaves nothing in the cache for later runs to skip.
+            PhotoStackerController.SetImageManager(Flickr(FlickrSourceType.People, "carol"), true);
+            TestSupport.WaitUntil(() => File.Exists(Path.Combine(Library.C.FlickrCachePath, "People", "carol", "meta", "forest_walk.xml")), 30);
+            Assert.Equal(1, Library.CachedCount());
+
             PictureSourceSettings groups = Flickr(FlickrSourceType.Groups, "beaches");
             PhotoStackerController.SetImageManager(groups, true);
             TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
@@ -122,6 +133,11 @@ namespace PhotoStacker.Tests
             PhotoStackerController.SetImageManager(Flickr(FlickrSourceType.Tags, "beach"), true);
             TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
             Assert.Equal(2, PhotoStackerController.GetImageManager().GetAvailableImageCount());
+            // Several tags share one folder, online and offline.
+            PhotoStackerController.SetImageManager(Flickr(FlickrSourceType.Tags, "beach, night"), true);
+            TestSupport.WaitUntil(() => Library.CachedCount() == 3, 30);
+            PhotoStackerController.SetImageManager(Flickr(FlickrSourceType.Tags, "beach, night"));
+            Assert.Equal(3, Library.CachedCount());
 
             // Offline counting finds the same cache, less the excluded pictures.
             PhotoStackerController.SetImageManager(Flickr(FlickrSourceType.Tags, "beach"));
@@ -158,6 +174,11 @@ namespace PhotoStacker.Tests
 
             PhotoStackerController.SetImageManager(Picasa(PicasaSourceType.Tags, "lake"), true);
             TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
+            PhotoStackerController.SetImageManager(Picasa(PicasaSourceType.Tags, "lake, forest"), true);
+            TestSupport.WaitUntil(() => Library.CachedCount() == 3, 30);
+            PhotoStackerController.SetImageManager(Picasa(PicasaSourceType.Tags, "lake, forest"));
+            Assert.Equal(3, Library.CachedCount());
+            PhotoStackerController.SetImageManager(Picasa(PicasaSourceType.Tags, "lake"));
             Exclude(Library.C.PicasaExcludedPicturesFilename, "lake_house");
             Assert.Equal(1, Library.CachedCount());
         }

@@ -268,6 +268,14 @@ namespace PhotoStacker.Tests
             state.Save(local);
             AutoUpdate.CheckForUpdate(local, remote, "1.0.0", 7);
             Assert.Equal(DateTime.Today, AutoUpdate.Load(local).LastCheck);
+
+            // The product's own check asks over https (not due here, so nothing is fetched).
+            StringWriter console = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(console);
+            try { AutoUpdate.CheckForUpdate(local, "Photo Stacker", 0, "user", "1.0.0", 7, AutoUpdate.SOURCE_TEST); }
+            finally { Console.SetOut(stdout); }
+            Assert.Contains("URL: https://updates.example/Update.aspx?photo_stacker&", console.ToString());
         }
     }
 }

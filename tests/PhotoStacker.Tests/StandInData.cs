@@ -25,6 +25,7 @@ namespace PhotoStacker.Tests
                     TestSupport.MakePicture(Path.Combine(flickr, "people", "alice", "city_night.jpg"), 240, 320, Color.Navy);
                     TestSupport.MakePicture(Path.Combine(flickr, "people", "alice", "Holidays", "beach_party.jpg"), 300, 300, Color.Yellow);
                     TestSupport.MakePicture(Path.Combine(flickr, "people", "carol", "forest_walk.jpg"), 300, 200, Color.Green);
+                    File.WriteAllText(Path.Combine(flickr, "people", "carol", "broken_photo.jpg"), "not a picture");
                     File.Copy(Path.Combine(flickr, "people", "alice", "sunset_beach.jpg"), Path.Combine(Directory.CreateDirectory(Path.Combine(flickr, "groups", "Beaches")).FullName, "sunset_beach.jpg"));
                     File.Copy(Path.Combine(flickr, "people", "carol", "forest_walk.jpg"), Path.Combine(flickr, "groups", "Beaches", "forest_walk.jpg"));
 

@@ -30,6 +30,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
         private List<string> m_Filenames;
         private FlickrSourceSettings m_FlickrSettings;
         private List<FlickrDownloader> m_Downloaders = new List<FlickrDownloader>();
+        private bool m_CompletionRaised;
 
         /// <summary>
         /// Throws InvalidOperationException unless the source is Flickr with Flickr settings. With
@@ -90,6 +91,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 case FlickrSourceType.People:
                     containingDir = "People/";
                     break;
+                default:
+                    // tags are searched together, into one folder named after the whole string
+                    parsedKeywords = new List<string>(new string[] { keywords });
+                    break;
             }
 
             foreach (string key in parsedKeywords)
@@ -115,8 +120,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
             log.Debug("Searching Flickr, using key: " + flickr.ApiKey);
 
-            // Clearing lets a repeat search start fresh, although m_TotalPhotos is not reset here
-            // and keeps adding to its old value.
+            // Clearing lets a repeat search start fresh.
+            m_TotalPhotos = 0;
             m_PhotoCollections.Clear();
             m_Downloaders.Clear();
 
@@ -145,8 +150,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                             string[] photoSetsToSearch = null;
 
                             // A keyword of the form "user%set1%set2" limits the search to the
-                            // named photosets. Because splits holds the user name as well, a set
-                            // titled the same as the user also matches.
+                            // named photosets; the user name is not one of them.
                             if (user.Contains("%"))
                             {
                                 // search for photos only in certain photosets
@@ -156,7 +160,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                 if (splits.Length >= 2)
                                 {
                                     userToSearch = splits[0];
-                                    photoSetsToSearch = splits;
+                                    photoSetsToSearch = new List<string>(splits).GetRange(1, splits.Length - 1).ToArray();
                                 }
                             }
 
@@ -270,14 +274,22 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                             searchResults2 = flickr.PhotosSearch(parsedKeywords.ToArray(), TagMode.AnyTag, "", Properties.Settings.Default.MaxWebCachedImages, 1);
                         }
                     }
-                    catch
+                    catch (Exception e)
                     {
                         // time to use the cache!
+                        log.Error("Flickr tag search error", e);
                     }
 
                     if (searchResults2 != null)
                     {
                         m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), searchResults2);
+                    }
+                    else
+                    {
+                        // Offline or failed: the folder of earlier searches is still found and
+                        // counted, with nothing to download.
+                        m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), null);
+                        m_TotalPhotos = LoadAvailableFilenames().Count;
                     }
                     
                     break;
@@ -286,6 +298,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             // create a downloader for each photo collection
             foreach (string key in m_PhotoCollections.Keys)
             {
+                if (m_PhotoCollections[key] == null) continue;
+
                 // TotalPhotos is the count reported by Flickr and can be larger than the number of
                 // photos actually downloaded.
                 m_TotalPhotos += m_PhotoCollections[key].TotalPhotos;
@@ -306,10 +320,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
             RenderedImageInfo imageInfo = new RenderedImageInfo();
             string filename = GetNextFilename();
+            Bitmap original = null;
 
             try
             {
-                Bitmap original = (Bitmap)Image.FromFile(filename);
+                original = (Bitmap)Image.FromFile(filename);
                 Bitmap decorated = ImageDecorator.GetDecoratedPicture(original, this.pictureSourceSettings, arrangementInfo);
                 // The decorator draws its own copy, so the source bitmap is released here to free
                 // its file lock.
@@ -323,6 +338,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             catch (Exception e)
             {
                 log.Error("Error getting image", e);
+                if (original != null) original.Dispose();
             }
 
             return null;
@@ -392,6 +408,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             ValidateInitialized();
 
             log.Debug("Flickr cacher starting " + m_Downloaders.Count + " downloaders");
+            m_CompletionRaised = false;
 
             foreach (FlickrDownloader downloader in m_Downloaders)
             {
@@ -407,16 +424,23 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
         /// <summary>
         /// Reports completion only once no downloader is still running. Each downloader raises its
-        /// event on its own thread, so more than one may reach this point.
+        /// event on its own thread, so more than one may reach this point; the lock lets only the
+        /// first of them report it.
         /// </summary>
         void downloader_WorkCompleted(object sender, EventArgs e)
         {
-            foreach (FlickrDownloader downloader in m_Downloaders)
+            lock (m_Downloaders)
             {
-                if (downloader.IsRunning)
+                foreach (FlickrDownloader downloader in m_Downloaders)
                 {
-                    return;
+                    if (downloader.IsRunning)
+                    {
+                        return;
+                    }
                 }
+
+                if (m_CompletionRaised) return;
+                m_CompletionRaised = true;
             }
 
             RaiseWorkCompleted();

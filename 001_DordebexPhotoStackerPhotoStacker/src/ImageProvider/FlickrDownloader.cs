@@ -54,7 +54,12 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             }
 
             int numberDownloaded = 0;
-            if (m_photos == null) return;
+            if (m_photos == null)
+            {
+                webClient.Dispose();
+                RaiseWorkCompleted();
+                return;
+            }
 
             log.Debug(m_photos.PhotoCollection.Count + " photos to download");
             foreach (Photo photo in m_photos.PhotoCollection)
@@ -72,11 +77,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 // check if we need to download this image
                 if (!File.Exists(filepath))
                 {
+                    Bitmap original = null;
+                    Bitmap thumb = null;
                     try
                     {
                         webClient.DownloadFile(url, filepath);
-                        Bitmap original = (Bitmap)Image.FromFile(filepath);
-                        Bitmap thumb = ImageTools.GetScaledImage(original, thumbSize);
+                        original = (Bitmap)Image.FromFile(filepath);
+                        thumb = ImageTools.GetScaledImage(original, thumbSize);
                         original.Dispose();
                         log.Debug("saving: " + thumbpath);
                         thumb.Save(thumbpath, System.Drawing.Imaging.ImageFormat.Jpeg);
@@ -88,6 +95,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     catch (Exception e)
                     {
                         log.Error("Download error", e);
+                        if (original != null) original.Dispose();
+                        if (thumb != null) thumb.Dispose();
+                        // the half-made entry goes, so that the next run downloads it again
+                        File.Delete(filepath);
                     }
                 }                
                 
@@ -101,6 +112,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             }
 
             log.Debug("Completed Flickr downloads, got " + numberDownloaded + " images");
+            webClient.Dispose();
             RaiseWorkCompleted();
         }
 

@@ -62,6 +62,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                         arrangementWidth - (int)(0.249 * arrangementWidth),
                         cdCaseHeight - (int)(0.171 * cdCaseHeight));
                 }
+                gfx.Dispose();
+                cdCase.Dispose();
             }
             else
             {
@@ -72,6 +74,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 gfx.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 // Drawing 1 pixel past every edge covers soft borders left by interpolation.
                 gfx.DrawImage(source, -1, -1, finalImage.Width+2, finalImage.Height+2);
+                gfx.Dispose();
             }
 
             return finalImage;
@@ -110,6 +113,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             gfx.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             ImageTools.DrawDropShadow(gfx, Color.Black, Color.Transparent, new Point(shadow, shadow), new Size(width, height), 0.8f, ShadowStyle.SoftSquare);
             gfx.DrawImage(scaled, 2, 2, width, height);
+            gfx.Dispose();
             scaled.Dispose();
 
             return decorated;

@@ -111,6 +111,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
         private Dictionary<string, List<PicasaPhoto>> m_PhotoCollections = new Dictionary<string, List<PicasaPhoto>>();
         private List<string> m_Filenames;
         private List<PicasaDownloader> m_Downloaders = new List<PicasaDownloader>();
+        private bool m_CompletionRaised;
 
         private PicasaSourceSettings m_PicasaSettings;
 
@@ -165,6 +166,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             if (searchType == PicasaSourceType.People)
             {
                 subFolder = "People/";
+            }
+            else
+            {
+                // tags are searched together, into one folder named after the whole string
+                keywordList = new List<string>(new string[] { keywords });
             }
 
             foreach (string keyword in keywordList)
@@ -254,7 +260,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     try
                     {
                         // Tag searches are skipped entirely when offline, leaving an empty list;
-                        // any error in the loop is swallowed.
+                        // an error in the loop is logged and ends it.
                         if(WebFunctions.IsConnectedToInternet())
                         {
                             foreach (string tag in keywordList)
@@ -281,7 +287,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                             }
                         }
                     }
-                    catch{}
+                    catch (Exception e)
+                    {
+                        log.Error("Picasa tag search error", e);
+                    }
 
                     if (tagPhotos != null)
                     {
@@ -309,10 +318,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
             // Throws if Reset has not filled the list or all files have been handed out.
             string filename = GetNextFilename();
+            Bitmap originalImage = null;
 
             try
             {
-                Bitmap originalImage = (Bitmap)Bitmap.FromFile(filename);
+                originalImage = (Bitmap)Bitmap.FromFile(filename);
 
                 Bitmap b = ImageDecorator.GetDecoratedPicture(originalImage, pictureSourceSettings, arrangementInfo);
 
@@ -328,6 +338,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             catch (Exception ex)
             {
                 log.Error("Error getting image", ex);
+                if (originalImage != null) originalImage.Dispose();
             }
 
             // Null means the picked file could not be loaded or decorated; that file has already
@@ -391,6 +402,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             ValidateInitialized();
 
             log.Debug("Picasa cacher starting " + this.m_Downloaders.Count + " downloaders");
+            m_CompletionRaised = false;
             foreach (PicasaDownloader p in m_Downloaders)
             {
                 if (this.stopThread)
@@ -404,16 +416,23 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
         }
 
         /// <summary>
-        /// Raises completion only once no downloader is still running.
+        /// Raises completion only once no downloader is still running; the lock lets only the
+        /// first downloader that finds them all done raise it.
         /// </summary>
         private void downloader_WorkCompleted(object sender, EventArgs e)
         {
-            foreach (PicasaDownloader p in m_Downloaders)
+            lock (m_Downloaders)
             {
-                if (p.IsRunning)
+                foreach (PicasaDownloader p in m_Downloaders)
                 {
-                    return;
+                    if (p.IsRunning)
+                    {
+                        return;
+                    }
                 }
+
+                if (m_CompletionRaised) return;
+                m_CompletionRaised = true;
             }
 
             this.RaiseWorkCompleted();
@@ -578,6 +597,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             int count = 0;
             if (this.m_photos == null)
             {
+                wc.Dispose();
+                RaiseWorkCompleted();
                 return;
             }
             log.Debug(m_photos.Count + " photos to download");
@@ -599,12 +620,14 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
                 if (!File.Exists(localCopyPath))
                 {
+                    Bitmap orig = null;
+                    Bitmap b = null;
                     try
                     {
                         wc.DownloadFile(imageUrl, localCopyPath);
 
-                        Bitmap orig = (Bitmap)Image.FromFile(localCopyPath);
-                        Bitmap b = ImageTools.GetScaledImage(orig, thumbSize);
+                        orig = (Bitmap)Image.FromFile(localCopyPath);
+                        b = ImageTools.GetScaledImage(orig, thumbSize);
                         orig.Dispose();
 
                         //save thumb
@@ -618,6 +641,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     catch (Exception ex)
                     {
                         log.Error("Download error", ex);
+                        if (orig != null) orig.Dispose();
+                        if (b != null) b.Dispose();
+                        // the half-made entry goes, so that the next run downloads it again
+                        File.Delete(localCopyPath);
                     }
                 }
 
@@ -625,15 +652,15 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 count++;
                 RaiseStatusChanged("Downloaded image " + count + " of " + Properties.Settings.Default.MaxWebCachedImages);
 
-                // Uses greater-than, so processing stops after one more than the configured
-                // maximum.
-                if (count > Properties.Settings.Default.MaxWebCachedImages)
+                // only download as many images as we have specified
+                if (count >= Properties.Settings.Default.MaxWebCachedImages)
                 {
                     break;
                 }
             }
 
             log.Debug("Completed Picasa downloads, got " + count + " images");
+            wc.Dispose();
             RaiseWorkCompleted();
         }
 

@@ -170,11 +170,16 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 {
                     CacheImage(filename);
                 }
+
+                m_CachedImageInfo.TryGetValue(filename, out ii);
             }
 
-            // If CacheImage failed silently, no entry exists, and reading CacheFilename will throw
-            // outside the try block.
-            m_CachedImageInfo.TryGetValue(filename, out ii);
+            // If CacheImage failed silently, no entry exists and there is no image to give.
+            if (ii == null)
+            {
+                log.Debug("Could not cache image: " + filename);
+                return null;
+            }
             string cachedFilename = ii.CacheFilename;
             string fullFilename = Path.Combine(cachePath, cachedFilename);
             try
@@ -241,13 +246,19 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     break;
                 }
                 // Keys are full source paths, so a moved file is cached again under a new random
-                // name.
-                if (!m_CachedImageInfo.ContainsKey(foundFiles[i]))
+                // name. The lock is the one GetNextImage takes when it caches on demand.
+                lock (this)
                 {
-                    CacheImage(foundFiles[i]);
+                    if (!m_CachedImageInfo.ContainsKey(foundFiles[i]))
+                    {
+                        CacheImage(foundFiles[i]);
+                    }
                 }
             }
-            SaveImageList();
+            lock (this)
+            {
+                SaveImageList();
+            }
             long endTime = DateTime.Now.Ticks;
             log.Debug("Caching complete - cache time: " +
                 (endTime - beginTime) / 10000.0 + " milliseconds");
@@ -380,12 +391,14 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
         /// <param name="filename">Image full path filename</param>
         private void CacheImage(string filename)
         {
+            Bitmap originalImage = null;
+            Bitmap resizedImage = null;
             try
             {
                 // Any load, scale or save failure leaves no entry, so the file is retried on the
                 // next pass or request.
-                Bitmap originalImage = (Bitmap)Image.FromFile(filename);
-                Bitmap resizedImage = ImageTools.GetScaledImage(originalImage, maxSize);
+                originalImage = (Bitmap)Image.FromFile(filename);
+                resizedImage = ImageTools.GetScaledImage(originalImage, maxSize);
                 originalImage.Dispose();
 
                 // Get random filename
@@ -408,7 +421,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             }
             catch (Exception)
             {
-                // Fail silently
+                // Fail silently, with the bitmaps released
+                if (originalImage != null) originalImage.Dispose();
+                if (resizedImage != null) resizedImage.Dispose();
             }
         }
 

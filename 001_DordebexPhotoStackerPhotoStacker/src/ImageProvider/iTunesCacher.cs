@@ -112,12 +112,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             // Each pick removes the name from the list, so a cycle shows every cached album once
             // before Reset refills it; an empty list throws.
             string filename = GetNextFilename();
+            Bitmap retval1 = null;
 
             try
             {
                 // Image.FromFile keeps the file open until disposal, so the source bitmap is
                 // disposed once the decorated copy exists.
-                Bitmap retval1 = (Bitmap)Image.FromFile(filename);
+                retval1 = (Bitmap)Image.FromFile(filename);
                 Bitmap retval2 = ImageDecorator.GetDecoratedPicture(retval1, pictureSourceSettings,
                     arrangementInfo);
                 retval1.Dispose();
@@ -129,6 +130,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             catch (Exception ex)
             {
                 log.Error("Error getting image", ex);
+                if (retval1 != null) retval1.Dispose();
             }
             // A load or decoration failure yields null rather than an exception, and the filename
             // is already consumed from the list.
@@ -178,16 +180,20 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     null);
             }
 
+            iTunesApp app = null;
+            IITLibraryPlaylist sourcePlaylist = null;
+            IITTrackCollection trackCollection = null;
+            IITTrack track = null;
             try
             {
                 // Connect to iTunes
-                iTunesApp app = new iTunesAppClass();
+                app = new iTunesAppClass();
                 // Creating the COM application object starts iTunes if needed; minimizing keeps
                 // its window out of the way of the display.
                 app.BrowserWindow.Minimized = true;
                 // Get the library
-                IITLibraryPlaylist sourcePlaylist = app.LibraryPlaylist;
-                IITTrackCollection trackCollection = sourcePlaylist.Tracks;
+                sourcePlaylist = app.LibraryPlaylist;
+                trackCollection = sourcePlaylist.Tracks;
                 log.Debug("track count: " + trackCollection.Count);
 
                 // Only walk the tracks if there are any
@@ -204,7 +210,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                         {
                             break;
                         }
-                        IITTrack track = (IITTrack)trackEnumerator.Current;
+                        track = (IITTrack)trackEnumerator.Current;
 
                         // Obtain the album name for this artwork
                         string filename = track.Album;
@@ -245,6 +251,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                     artworkEnumerator.Reset();
                                     artworkEnumerator.MoveNext();
                                     IITArtwork artwork = (IITArtwork)artworkEnumerator.Current;
+                                    Bitmap img = null;
+                                    Image fullImg = null;
+                                    Image thumbImg = null;
                                     try
                                     {
                                         // Save and release the artwork COM object
@@ -260,9 +269,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                                 // The saved original is reloaded from disk and
                                                 // scaled twice: once to maxSize for display and once
                                                 // to the excluded-picture thumb width.
-                                                Bitmap img = (Bitmap)Image.FromFile(fullSizePathFilename);
-                                                Image fullImg;
-                                                Image thumbImg;
+                                                img = (Bitmap)Image.FromFile(fullSizePathFilename);
 
                                                 // Scale the regular and thumb images
                                                 fullImg = ImageTools.GetScaledImage(img, maxSize);
@@ -302,6 +309,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                                     }
                                     finally
                                     {
+                                        // The bitmaps are released after a failed scale or save too.
+                                        if (img != null) img.Dispose();
+                                        if (fullImg != null) fullImg.Dispose();
+                                        if (thumbImg != null) thumbImg.Dispose();
                                         try
                                         {
                                             // Releasing is attempted even after a failed save;
@@ -325,8 +336,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
                 // Release track collection object
                 ReleaseComObject(sourcePlaylist);
-                // The playlist and collection are released only on the normal path; a COMException
-                // above skips these releases.
+                // After a COMException above, the catch below releases these.
                 ReleaseComObject(trackCollection);
                 // Release iTunes object
                 ReleaseComObject(app);
@@ -335,6 +345,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             {
                 log.Error("Fatal error with iTunes", ce);
                 log.Error("Error code: " + ce.ErrorCode);
+                ReleaseComObject(track);
+                ReleaseComObject(sourcePlaylist);
+                ReleaseComObject(trackCollection);
+                ReleaseComObject(app);
             }
             log.Debug("Caching complete");
             // Raised even after a fatal COM error, so listeners always learn that the pass has

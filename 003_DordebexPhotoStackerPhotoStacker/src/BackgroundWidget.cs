@@ -251,7 +251,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 		private void pnlColorDisplay_Paint(object sender, PaintEventArgs e) {
 			Panel pnl = (Panel)sender;
 			Rectangle colorRect = new Rectangle(0, 0, pnl.Width-1, pnl.Height-1);
-			e.Graphics.FillRectangle(new SolidBrush(this.m_Settings.getBackgroundColor()), colorRect);
+			using (SolidBrush colorBrush = new SolidBrush(this.m_Settings.getBackgroundColor())) {
+				e.Graphics.FillRectangle(colorBrush, colorRect);
+			}
 			e.Graphics.DrawImage(Properties.Resources.ClickToChange, colorRect);
 			e.Graphics.DrawRectangle(borderPen, colorRect);
 		}
@@ -305,6 +307,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 				ia.SetColorMatrix(cm);
 				
 				e.Graphics.DrawImage(this.m_PictureThumbnail, pictureRect, 0, 0, this.m_PictureThumbnail.Width, this.m_PictureThumbnail.Height, GraphicsUnit.Pixel, ia);
+				ia.Dispose();
 			}
 			e.Graphics.DrawImage(Properties.Resources.ClickToChange, pictureRect);
 			e.Graphics.DrawRectangle(borderPen, pictureRect);
@@ -338,8 +341,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 				Bitmap bm = (Bitmap)Bitmap.FromFile(filename);
 				
 				// The thumbnail is scaled to the preview height so the full-size bitmap can be
-				// disposed straight away.
+				// disposed straight away. The thumbnail it replaces is released.
+				Bitmap oldThumbnail = this.m_PictureThumbnail;
 				this.m_PictureThumbnail = ImageTools.GetScaledImage(bm, this.pnlPictureDisplay.Height);
+				if (oldThumbnail != null) oldThumbnail.Dispose();
 				bm.Dispose();
 				this.pnlPictureDisplay.Invalidate();
 			}
@@ -422,6 +427,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			tpForm.SetBaseParentForm(this.ParentForm);
 			tpForm.FilePicked += new FilePickedEvent(this.FilePickedHandler);
 			tpForm.ShowDialog();
+			tpForm.Dispose();
 		}
 		
 		private void FilePickedHandler(object sender, Dordebex.PhotoStacker.PhotoStackerGUI.FilePickedEventArgs e) {
@@ -438,7 +444,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			try {
 				Bitmap bm = (Bitmap)Bitmap.FromFile(filename);
 				
-				this.m_TileThumbnail = ImageTools.GetScaledImage(bm, this.pnlTileDisplay.Height);
+				// Half the panel, so that the preview's 2x2 copies all show; the thumbnail it
+				// replaces is released.
+				Bitmap oldThumbnail = this.m_TileThumbnail;
+				this.m_TileThumbnail = ImageTools.GetScaledImage(bm, this.pnlTileDisplay.Height / 2);
+				if (oldThumbnail != null) oldThumbnail.Dispose();
 				bm.Dispose();
 				this.pnlTileDisplay.Invalidate();
 			}

@@ -22,6 +22,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         private float normalOpacity = 1f;
         private float enabledOpacity = 0.5f;
         private bool isFading;
+        private bool isHovering;
 
         public ButtonWidget()
         {
@@ -143,6 +144,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                 Thread.Sleep(10);
             }
             isFading = false;
+            isHovering = true;
         }
 
         /// <summary>
@@ -151,6 +153,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         /// </summary>
         private void FadeHoverOut()
         {
+            isHovering = false;
             isFading = true;
             hoverOpacity = 1f;
             normalOpacity = 0f;
@@ -188,6 +191,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                     else if (isClicked)
                     {
                         g.DrawImage(WidgetClickImage, rect);
+                    }
+                    else if (isHovering)
+                    {
+                        g.DrawImage(WidgetHoverImage, rect);
                     }
                     else
                     {

@@ -35,6 +35,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
       {
             if(currentIndex == m_widgets.Count)
                currentIndex = 0;
+            if(currentIndex == -1)
+               currentIndex = m_widgets.Count -1;
 
          // Returns the widget at the index, then moves on; the count value is only wrapped on the
          // next call.
@@ -45,6 +47,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
       {
           if (currentIndex == -1)
                currentIndex = m_widgets.Count -1;
+          if (currentIndex == m_widgets.Count)
+               currentIndex = 0;
 
          // Returns the widget at the index, then moves back; -1 wraps to the last on the next
          // call.

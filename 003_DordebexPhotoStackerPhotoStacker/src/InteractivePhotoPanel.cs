@@ -257,6 +257,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
                 printFormat.LineAlignment = StringAlignment.Center;
                 
                 e.Graphics.DrawString(loadingMessage, m_LoadingFont, m_ImageInfoBrush, loadingRectangle, printFormat);
+                printFormat.Dispose();
             }
 
             // Show the close sign
@@ -278,7 +279,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
 
             // The order of tests below matters: the photo, the close button and the action box are
             // checked before the collage, since they are drawn over it.
-            Point mousePoint = this.PointToClient(e.Location);
+            Point mousePoint = e.Location;
 
             //Did user click on the shown photo? Then hide it.
             if (photoClickRectangle.Contains(mousePoint)) {
@@ -316,7 +317,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
         protected override void OnMouseMove(MouseEventArgs e) {
             base.OnMouseMove(e);
 
-            Point mousePoint = this.PointToClient(e.Location);
+            Point mousePoint = e.Location;
 
             //Mouse is directly over the shown photostack, so
             //don't let the user think it's a button.

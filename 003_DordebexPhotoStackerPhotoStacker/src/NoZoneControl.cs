@@ -127,7 +127,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI {
 			// The -1 keeps right and bottom edges inside the control, since DrawRectangle paints
 			// one pixel past the width and height.
 			rightRect = new Rectangle(this.Width - ZONE_WIDTH - 1, 0, ZONE_WIDTH, this.Height - 1);
-			bottomRect = new Rectangle(0, this.Height - ZONE_WIDTH - 1, this.Width, ZONE_WIDTH);
+			bottomRect = new Rectangle(0, this.Height - ZONE_WIDTH - 1, this.Width - 1, ZONE_WIDTH);
 			// For the 160x120 size set by NoZoneWidget this gives a middle zone at (24,24) sized
 			// 111x71.
 			middleRect = new Rectangle(ZONE_WIDTH, ZONE_WIDTH, this.Width - (2 * ZONE_WIDTH) - 1, this.Height - (2 * ZONE_WIDTH) - 1);

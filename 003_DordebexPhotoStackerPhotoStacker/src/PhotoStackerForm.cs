@@ -325,7 +325,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
             RenderedImageCacher cacher = m_Generator.GetRenderedImageCacher();
 
-            Point location = PointToClient(e.Location);
+            Point location = e.Location;
 
             // The cacher is null until the generator has rendered something, so no hand cursor
             // appears before the first generation.
@@ -357,7 +357,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
             RenderedImageCacher cacher = m_Generator.GetRenderedImageCacher();
 
-            Point location = PointToClient(e.Location);
+            Point location = e.Location;
 
             if( !MouseIsWithinInterface(location) && cacher != null && cacher.PointIsValidPhoto(location) )
             {
@@ -377,7 +377,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
             RenderedImageCacher cacher = m_Generator.GetRenderedImageCacher();
 
-            Point location = PointToClient(e.Location);
+            Point location = e.Location;
 
             if( !MouseIsWithinInterface(location) && cacher != null && cacher.PointIsValidPhoto(location) )
             {
@@ -505,6 +505,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                 if( e.IsComplete )
                 {
                     log.Debug("Generate Complete");
+                    // The finished collage is painted even when the last step skipped its repaint.
+                    Refresh();
                     generateVisible = true;
                     btnGenerate.Text = "GENERATE";
                     btnGenerate.Refresh();
@@ -697,6 +699,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             }
 
             g.DrawImage(bitmap, new Point(x, 0));
+            g.Dispose();
 
             // With six widgets, moving forward three is the same as moving back three. Both
             // directions therefore use += 3.
@@ -763,6 +766,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             }
 
             g.DrawImage(bitmap, new Point(x, 0));
+            g.Dispose();
 
             leftIndex += 3;
             if (leftIndex >= 6)
@@ -777,7 +781,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                 int x = 0;
 
                 // Each strip is two pages wide (1284 px). Strip 0 starts at widget 0 and strip 1
-                // at widget 3. The slide methods depend on this layout.
+                // at widget 3. The slide methods depend on this layout. The strips they replace
+                // are released.
+                if (m_AnimateImages != null)
+                    foreach (Bitmap strip in m_AnimateImages)
+                        strip.Dispose();
                 m_AnimateImages = new List<Bitmap>();
                 for (int i = 0; i < 2; i++)
                 {
@@ -794,6 +802,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                         widget.DrawToBitmap(bitmap, new Rectangle(p, 0, WIDGET_SIZE, WIDGET_SIZE));
                         p += WIDGET_SIZE;
                     }
+                    g.Dispose();
                     x += 3; // WIDGET_AREA_WIDTH/WIDGET_SIZE
                     m_AnimateImages.Add(bitmap);
                 }
@@ -825,7 +834,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         private void btnGenerate_Click(object sender, EventArgs e)
         {
             // generateVisible true means the button currently offers GENERATE. Stopping when
-            // nothing is running only resets the text and keeps the flag.
+            // nothing is running, such as after a run that ended without completing, only puts
+            // the button back to GENERATE.
             if (generateVisible)
             {
                 btnGenerate.Text = "STOP";
@@ -835,7 +845,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             {
                 btnGenerate.Text = "GENERATE";
                 if ( !m_Generator.IsRunning )
+                {
+                    generateVisible = true;
+                    btnGenerate.Refresh();
                     return;
+                }
                 m_Generator.Stop();
             }
 

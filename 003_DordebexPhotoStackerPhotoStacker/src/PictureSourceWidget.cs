@@ -739,7 +739,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                         pnlFlickrProperties.Visible = false;
                         pnlPicasaProperties.Visible = false;
                         m_Settings.SourceType = Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.iTunes;
+                        // It rebuilds the image manager and saves the settings itself; a second
+                        // rebuild below would stop an extraction that it started.
                         CheckForFirstiTunesRun();
+                        return;
                     }
                     break;
                 case "Picasa":
@@ -947,6 +950,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             form.SetBaseParentForm(this.ParentForm);
             form.iTunesOpenRequested += iTunesOpenRequestedHandler;
             form.ShowDialog();
+            form.Dispose();
             // Rebuilds after the dialog closes, because the excluded art may have changed.
             SetDataChanged();
         }
@@ -978,11 +982,15 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             }
             userSettings.HasRunITunes = true;
             PhotoStackerController.SaveSettings(userSettings);
-            // When extraction started, StartiTunesExtraction already rebuilt the image manager.
-            // Otherwise it is rebuilt here.
+            // When extraction started, StartiTunesExtraction already rebuilt the image manager and
+            // only the settings are saved. Otherwise it is rebuilt here.
             if (!startedRun)
             {
                 SetDataChanged(false);
+            }
+            else
+            {
+                PhotoStackerController.SaveSettings(m_Settings);
             }
         }
 
@@ -1136,6 +1144,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             form.SetBaseParentForm(this.ParentForm);
             form.Setup(m_Settings);
             form.ShowDialog();
+            form.Dispose();
             SetDataChanged();
         }
 
@@ -1292,6 +1301,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             form.SetBaseParentForm(this.ParentForm);
             form.Setup(m_Settings);
             form.ShowDialog();
+            form.Dispose();
             SetDataChanged();
         }
 

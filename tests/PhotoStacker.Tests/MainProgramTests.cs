@@ -127,6 +127,9 @@ namespace PhotoStacker.Tests
             {
                 Control widget = Widget(form, "pictureSourceWidget1");
                 Gui.Get<ComboBox>(widget, "cboPictureSource").SelectedIndex = 1;
+                // The extraction that the first use starts goes on, watched by its monitor.
+                Assert.True(Gui.Get<Timer>(widget, "itimer").Enabled);
+                Assert.Equal(SourceType.iTunes, Load<PictureSourceSettings>(SettingsType.PictureSource).SourceType);
                 TestSupport.WaitUntil(() => Library.CachedCount() == 2, 30);
                 WaitForFiles(Path.Combine(Library.C.iTunesCachePath, "meta"), 2);
                 Assert.True(Load<UserSettings>(SettingsType.User).HasRunITunes);
@@ -341,6 +344,13 @@ namespace PhotoStacker.Tests
                     PhotoStackerController.GetBackgroundGenerator().GenerateProgressChanged -= StopOnFirstPicture;
                 }
                 Assert.False(File.Exists(StandInData.WallpaperFile));
+
+                // That run ended without completing: STOP puts the button back, and GENERATE runs.
+                Gui.Click(form, "btnGenerate_Click");
+                Assert.Equal("GENERATE", Widget(form, "btnGenerate").Text);
+                Gui.Click(form, "btnGenerate_Click");
+                WaitForGeneration(form);
+                Assert.True(File.Exists(StandInData.WallpaperFile));
             }
             finally
             {
@@ -360,6 +370,9 @@ namespace PhotoStacker.Tests
             PhotoStackerForm form = Gui.Open(Library.Local(folder, false));
             try
             {
+                // Mouse events come in client coordinates, wherever the window stands.
+                form.Location = new Point(60, 40);
+                Gui.Pump(100);
                 List<ArrangementInfo> slot = new List<ArrangementInfo> { new ArrangementInfo(100, 100, 200, 200) };
                 BackgroundGenerator generator = PhotoStackerController.GetBackgroundGenerator();
                 generator.Initialize(new BackgroundSettings(), new ArrangementSettings(), Library.Local(folder, false), slot, false);
@@ -374,12 +387,17 @@ namespace PhotoStacker.Tests
                 Gui.Click(form, "btnFullScreen_Click");
                 Control panel = Gui.Get<Control>(form, "pnlPhoto");
                 Assert.True(panel.Visible);
-                Gui.Call(form, "MouseClickHandler", null, new MouseEventArgs(MouseButtons.Left, 1, form.PointToScreen(new Point(180, 180)).X, form.PointToScreen(new Point(180, 180)).Y, 0));
+                Gui.Call(form, "MouseClickHandler", null, new MouseEventArgs(MouseButtons.Left, 1, 110, 110, 0));
                 Assert.Equal(0, Gui.Get<int>(panel, "m_PhotoIndex"));
                 Assert.NotNull(Gui.Get<Image>(panel, "m_Photo"));
                 RenderedImageCacher cacher = generator.GetRenderedImageCacher();
                 Assert.Equal("picture0.jpg", cacher.GetImageInformation(0));
                 Gui.Call(panel, "PerformLinkAction");
+                // A click on the close sign in the corner hides the full-screen view.
+                Gui.Pump(100);
+                Rectangle close = Gui.Get<Rectangle>(panel, "closeClickRectangle");
+                Gui.Call(panel, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, close.X + 2, close.Y + 2, 0));
+                Assert.False(panel.Visible);
             }
             finally
             {
@@ -414,6 +432,15 @@ namespace PhotoStacker.Tests
                 Assert.Equal(first, Page(form));
                 Gui.Click(form, "leftButtonWidget_Click");
                 Assert.Equal(second, Page(form));
+
+                // The hover image stays once the mouse has entered a button.
+                Control right = Widget(form, "btnRight");
+                Gui.Call(right, "OnMouseEnter", EventArgs.Empty);
+                using (Bitmap shot = new Bitmap(right.Width, right.Height))
+                {
+                    right.DrawToBitmap(shot, new Rectangle(0, 0, shot.Width, shot.Height));
+                    Assert.Equal(0x70, shot.GetPixel(2, 2).R);
+                }
             }
             finally
             {

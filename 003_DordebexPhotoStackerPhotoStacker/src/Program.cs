@@ -21,7 +21,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         [STAThread]
         static void Main()
         {
-            log4net.Config.XmlConfigurator.Configure(new FileInfo("PhotoStacker.exe.config"));
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "PhotoStacker.exe.config")));
             log.Info("Starting PhotoStacker");
 
             LicenseManager.Initialize("PhotoStacker", Application.CompanyName);

@@ -22,9 +22,8 @@ namespace PhotoStackerChanger
         {
             Thread.CurrentThread.Name = "TimerMain";
 
-            // The config file path is relative, so it is resolved against the working directory,
-            // not the executable's folder.
-            log4net.Config.XmlConfigurator.Configure( new FileInfo( "PhotoStackerChanger.exe.config" ) );
+            // The config file is read from the executable's folder, whatever the working directory.
+            log4net.Config.XmlConfigurator.Configure( new FileInfo( Path.Combine( Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location ), "PhotoStackerChanger.exe.config" ) ) );
             log.Info( "Starting PhotoStackerChanger" );
             
             // Singleton approach

@@ -193,8 +193,9 @@ namespace PhotoStackerChanger
             if ( availableCount > 200 )
                availableCount = 200;
             // The upper bound is exclusive, hence the +1; for example, 50 available gives 10 to
-            // 50. With exactly 9 available the result is always 10. With fewer than 9, minValue
-            // exceeds maxValue and Random.Next throws.
+            // 50. With 9 or fewer available the result is always 10.
+            if ( availableCount < 9 )
+               availableCount = 9;
             int pictureCount = rand.Next( 10, availableCount + 1 );    // includes 10 to availableCount
             arrangementSettings.PictureCount = pictureCount;
 

@@ -104,6 +104,14 @@ namespace PhotoStacker.Tests
 
             File.WriteAllText(file, "");
             Assert.Throws<IOException>(() => new TextFileReader().LoadFile(file, true, '|'));
+
+            // CRLF line ends and a doubled quote; a later reader keeps its own delimiter.
+            File.WriteAllText(file, "a|\"say \"\"hi\"\"\"\r\nb|c\r\n");
+            TextFile crlf = new TextFileReader().LoadFile(file, false, '|');
+            Assert.Equal(new[] { "a", "say \"hi\"" }, crlf.Records[0].Fields);
+            Assert.Equal(new[] { "b", "c" }, crlf.Records[1].Fields);
+            File.WriteAllText(file, "x,y");
+            Assert.Equal(new[] { "x", "y" }, new TextFileReader().LoadFile(file, false).Records[0].Fields);
         }
 
         [Fact]
@@ -128,6 +136,11 @@ namespace PhotoStacker.Tests
             Assert.False(File.Exists(Path.Combine(dest, "stale.txt")));
             Assert.False(Directory.Exists(Path.Combine(dest, "gone")));
             Assert.False(Directory.Exists(Path.Combine(dest, "skipme")));
+
+            // A source named with a trailing separator gives the same tree.
+            string again = Path.Combine(root, "again");
+            new DirectorySynchronizer().SynchronizeDirectories(source + Path.DirectorySeparatorChar, again, SearchOption.AllDirectories);
+            Assert.Equal("inner", File.ReadAllText(Path.Combine(again, "sub", "inner.txt")));
         }
 
         [Fact]
@@ -135,11 +148,20 @@ namespace PhotoStacker.Tests
         {
             Assert.Equal("a_b_c_.txt", FileSystemFunctions.ReplaceIllegalFilenameCharacters("a:b/c?.txt", "_"));
             Assert.Throws<ArgumentException>(() => FileSystemFunctions.ReplaceIllegalFilenameCharacters("a", "|"));
+            Assert.Equal("abc.txt", FileSystemFunctions.ReplaceIllegalFilenameCharacters("a:b/c.txt", ""));
 
             string file = Path.Combine(TestSupport.NewFolder("lines"), "lines.txt");
             FileSystemFunctions.WriteFileLines(file, new List<string> { "one", "two" });
             Assert.Equal(new[] { "one", "two" }, FileSystemFunctions.LoadFileLines(file));
             Assert.Throws<FileNotFoundException>(() => FileSystemFunctions.LoadFileLines(file + ".missing"));
+
+            // A bare name is written to the current folder; a target that can't be written fails.
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(file));
+            try { FileSystemFunctions.WriteTextFile("bare.txt", "bare"); }
+            finally { Directory.SetCurrentDirectory(current); }
+            Assert.Equal("bare", File.ReadAllText(Path.Combine(Path.GetDirectoryName(file), "bare.txt")));
+            Assert.Throws<UnauthorizedAccessException>(() => FileSystemFunctions.WriteTextFile(Path.GetDirectoryName(file), "x"));
         }
 
         [Fact]

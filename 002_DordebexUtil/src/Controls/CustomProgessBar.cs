@@ -78,7 +78,8 @@ namespace Dordebex.Util.Controls
                     circlePosition -= circleRadius + 2;
                     circle = new Rectangle(circlePosition, circleY, circleRadius, circleRadius);
                     if (alpha > 0)
-                        e.Graphics.FillEllipse(new SolidBrush(Color.FromArgb(alpha, circleBrush.Color)), circle);
+                        using (SolidBrush trailBrush = new SolidBrush(Color.FromArgb(alpha, circleBrush.Color)))
+                            e.Graphics.FillEllipse(trailBrush, circle);
                     alpha -= 20;
                     brushAlpha -= 20;
                 }

@@ -187,6 +187,7 @@ namespace Dordebex.Util.Controls
                 var t = new SolidBrush(circlePen.Color);
                 e.Graphics.DrawString(this.Text, this.Font, t, new PointF(INTERNAL_MARGIN, 0));
                 e.Graphics.DrawString(this.Value.ToString(), this.Font, t, new PointF(INTERNAL_MARGIN, (float)(this.Height / 2 + 1)));
+                t.Dispose();
             }
             catch { }
         }

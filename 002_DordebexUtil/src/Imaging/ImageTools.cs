@@ -24,6 +24,9 @@ namespace Dordebex.Util.Imaging
 
             //Get a sized rectangle
             Size newSize = GetProportionalSize(fullImage.Size, maxSize);
+            // a very thin image keeps at least one pixel on its short side
+            if (newSize.Width < 1) newSize.Width = 1;
+            if (newSize.Height < 1) newSize.Height = 1;
 
             //Set up the output bitmap
             Bitmap outputImage = new Bitmap(newSize.Width, newSize.Height, PixelFormat.Format24bppRgb);
@@ -38,6 +41,7 @@ namespace Dordebex.Util.Imaging
             // Drawing one pixel up and left and one pixel larger pushes the faded edge that the
             // interpolation produces outside the output bitmap.
             g.DrawImage(fullImage, -1, -1, newSize.Width+1, newSize.Height+1);
+            g.Dispose();
 
             return outputImage;
         }
@@ -104,6 +108,7 @@ namespace Dordebex.Util.Imaging
 
                 borderPen.Dispose();
             }
+            g.Dispose();
 
             return outputImage;
         }
@@ -267,7 +272,8 @@ namespace Dordebex.Util.Imaging
                     shadeRect = new Rectangle(shadowLocation, shadowSize);
                     // The hard shadow uses only the inner color, and shadowFade and
                     // shadowOuterColor are ignored.
-                    grf.FillRectangle(new SolidBrush(shadowInnerColor), shadeRect);
+                    using (SolidBrush shadowBrush = new SolidBrush(shadowInnerColor))
+                        grf.FillRectangle(shadowBrush, shadeRect);
                     break;
                 case ShadowStyle.SoftRounded:
                     //Edge bleed, but on a rounded shadow

@@ -94,17 +94,21 @@ namespace Garbera.Util.Files
 			Dictionary<string, DirectoryInfo> destDictionary = new Dictionary<string, DirectoryInfo>(destDirectories.Length);
 
 			// fill the dictionaries
+			// Keys are what follows each root's own full name, so a relative root or one with a
+			// trailing separator gives the same keys.
+			int sourceRootLength = sourceDirectoryInfo.FullName.TrimEnd(Path.DirectorySeparatorChar).Length;
+			int destRootLength = destDirectoryInfo.FullName.TrimEnd(Path.DirectorySeparatorChar).Length;
 			foreach (DirectoryInfo sourceDir in sourceDirectories)
 			{
 				// Keys keep the leading separator, so destPath + key rebuilds the matching path.
 				// For example, source C:\a with C:\a\b\c gives \b\c, and destination D:\x yields
 				// D:\x\b\c.
-				sourceDictionary.Add(sourceDir.FullName.Replace(sourcePath, ""), sourceDir);
+				sourceDictionary.Add(sourceDir.FullName.Substring(sourceRootLength), sourceDir);
 			}
 
 			foreach (DirectoryInfo destDir in destDirectories)
 			{
-				destDictionary.Add(destDir.FullName.Replace(destPath, ""), destDir);
+				destDictionary.Add(destDir.FullName.Substring(destRootLength), destDir);
 			}
 
 			// Pruning runs before creation, so folders added below are never considered for

@@ -17,8 +17,9 @@ namespace Garbera.Util.Files
 
 		public static void WriteTextFile(string filename, string text)
 		{
-			// The folder must already exist, because this method never creates it.
-			if (!Directory.Exists(Path.GetDirectoryName(filename)))
+			// The folder must already exist, because this method never creates it. A bare file
+			// name is in the current folder.
+			if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(filename))))
 			{
 				throw new DirectoryNotFoundException("Folder does not exist for file");
 			}
@@ -26,14 +27,15 @@ namespace Garbera.Util.Files
 			StreamWriter writer = null;
 			try
 			{
-				// FileMode.Create truncates an existing file. Write errors are logged, not
-				// rethrown, so callers cannot tell whether the file was written.
+				// FileMode.Create truncates an existing file. Write errors are logged and
+				// rethrown, so callers know that the file was not written.
 				writer = new StreamWriter(new FileStream(filename, FileMode.Create, FileAccess.Write));
 				writer.Write(text);
 			}
 			catch (Exception e)
 			{
 				log.Error("Problem writing file: " + filename, e);
+				throw;
 			}
 			finally
 			{
@@ -78,7 +80,7 @@ namespace Garbera.Util.Files
             try
             {
                 reader = new StreamReader(new FileStream(filename, FileMode.Open, FileAccess.Read));
-                // Read errors are logged, and the lines read so far are still returned.
+                // Read errors are logged and rethrown, so no partial list passes for the file.
                 while (reader.Peek() > -1)
                 {
                     string line = reader.ReadLine();
@@ -88,6 +90,7 @@ namespace Garbera.Util.Files
             catch (Exception e)
             {
                 log.Error("Problem reading file", e);
+                throw;
             }
             finally
             {
@@ -162,10 +165,10 @@ namespace Garbera.Util.Files
 			string illegal = "\\\\|/|:|\\*|\\?|\"|<|>|\\|";
 			// special case - check for character being replaced with already replaced with
 			// illegal character
-			if (illegal.Contains(replacement))
+			if (replacement.Length > 0 && illegal.Contains(replacement))
 			{
 				// A replacement is rejected only when it occurs inside the pattern text, such as
-				// "/" or "|". "_" passes.
+				// "/" or "|". "_" passes, and so does "", which strips the characters.
 				throw new ArgumentException("Replacement character cannot be illegal");
 			}
 

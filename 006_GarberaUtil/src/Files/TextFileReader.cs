@@ -12,10 +12,9 @@ namespace Garbera.Util.Files
 	public class TextFileReader
 	{
 		/// <summary>
-		/// This field is static, so a delimiter set by one call persists for every later call on
-		/// any instance.
+		/// A delimiter set by one call persists for later calls on the same instance only.
 		/// </summary>
-		private static char m_Delimiter = ',';
+		private char m_Delimiter = ',';
 		private static char m_QuoteChar = '"';
 
 		public TextFile LoadFile(string filename, bool hasHeader, char delimiter)
@@ -73,11 +72,16 @@ namespace Garbera.Util.Files
 			{
 				character = (char)reader.Read();
 
-				// Quote characters only toggle quoting and are never stored. While quoting is on,
-				// delimiters and newlines are kept as field text.
+				// Quote characters toggle quoting and are not stored, but a doubled quote inside
+				// quotes stands for one quote. While quoting is on, delimiters and newlines are
+				// kept as field text.
 				if (character.Equals(m_QuoteChar))
 				{
-					if (inQuote)
+					if (inQuote && reader.Peek() == m_QuoteChar)
+					{
+						chars.Add((char)reader.Read());
+					}
+					else if (inQuote)
 					{
 						inQuote = false;
 					}
@@ -95,6 +99,10 @@ namespace Garbera.Util.Files
 				{
 					rec.Fields.Add(CharsToString(chars));
 					chars.Clear();
+				}
+				else if (character.Equals('\r') && reader.Peek() == '\n')
+				{
+					// the carriage return of a CRLF line end is no field text
 				}
 				else if (character.Equals('\n'))
 				{

@@ -280,15 +280,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                         log.Error("Flickr tag search error", e);
                     }
 
-                    if (searchResults2 != null)
+                    // Offline or failed (no results), the folder of earlier searches is still found
+                    // and counted, with nothing to download.
+                    m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), searchResults2);
+                    if (searchResults2 == null)
                     {
-                        m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), searchResults2);
-                    }
-                    else
-                    {
-                        // Offline or failed: the folder of earlier searches is still found and
-                        // counted, with nothing to download.
-                        m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), null);
                         m_TotalPhotos = LoadAvailableFilenames().Count;
                     }
                     

@@ -18,7 +18,7 @@ namespace Dordebex.Util.Controls
         private Pen borderPen = new Pen(Color.FromArgb(80, Color.White),2);
         private Pen circlePen = new Pen(Color.FromArgb(240, Color.White));
         private SolidBrush circleBrush = new SolidBrush(Color.FromArgb(200, Color.White));
-        private int circleRadius = 6;
+        private int circleDiameter = 6;
 
         public CustomProgessBar()
             : base()
@@ -60,28 +60,26 @@ namespace Dordebex.Util.Controls
             // At or below Minimum only the line is drawn.
             if (Value > Minimum)
             {
-                // The offset of half the radius centres the dot on the value's x. For example,
+                // The offset of half the diameter centres the dot on the value's x. For example,
                 // with Minimum 0, Maximum 100, Value 50 and Width 200: 0.5 * 200 - 3 = 97, so the
                 // 6-pixel dot covers 97..103.
-                int circlePosition = (int)(((float)(Value - Minimum) / ((float)Maximum - Minimum)) * Width - circleRadius / 2);
-                int circleY = Height / 2 - circleRadius / 2;
-                Rectangle circle = new Rectangle(circlePosition, circleY, circleRadius, circleRadius);
+                int circlePosition = (int)(((float)(Value - Minimum) / ((float)Maximum - Minimum)) * Width - circleDiameter / 2);
+                int circleY = Height / 2 - circleDiameter / 2;
+                Rectangle circle = new Rectangle(circlePosition, circleY, circleDiameter, circleDiameter);
                 e.Graphics.FillEllipse(circleBrush, circle);
 
                 int alpha = 160;
-                int brushAlpha = 160;
                 // Each trailing dot sits one diameter plus a 2-pixel gap further left. Alpha falls
                 // by 20 per dot (160, 140 ... 20), so at most 8 trailing dots are visible. The
                 // loop still runs until the position passes the left edge.
                 while (circlePosition >= 0)
                 {
-                    circlePosition -= circleRadius + 2;
-                    circle = new Rectangle(circlePosition, circleY, circleRadius, circleRadius);
+                    circlePosition -= circleDiameter + 2;
+                    circle = new Rectangle(circlePosition, circleY, circleDiameter, circleDiameter);
                     if (alpha > 0)
                         using (SolidBrush trailBrush = new SolidBrush(Color.FromArgb(alpha, circleBrush.Color)))
                             e.Graphics.FillEllipse(trailBrush, circle);
                     alpha -= 20;
-                    brushAlpha -= 20;
                 }
             }           
         }

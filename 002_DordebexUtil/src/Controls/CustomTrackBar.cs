@@ -6,7 +6,7 @@ namespace Dordebex.Util.Controls
 {
     public class CustomTrackBar : Panel
     {
-        private const Int32 CIRCLE_RADIUS = 8;
+        private const Int32 CIRCLE_DIAMETER = 8;
         private const Int32 INTERNAL_MARGIN = 6;
 
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
@@ -144,9 +144,9 @@ namespace Dordebex.Util.Controls
             // is 100 pixels wide, so x = 56 gives 0.5 and, for bounds 0 to 100, Value 50. The cast
             // truncates, and points outside the track are clamped by the Value setter.
             Int32 graphicWidth = this.Width - INTERNAL_MARGIN * 2;
-            Single pp = (Single)(x - INTERNAL_MARGIN) / graphicWidth;
+            Single proportion = (Single)(x - INTERNAL_MARGIN) / graphicWidth;
 
-            Single result = ((this.Maximum - this.Minimum) * (Single)pp) + this.Minimum;
+            Single result = ((this.Maximum - this.Minimum) * proportion) + this.Minimum;
             this.Value = (Int32)result;
 
             this.Invalidate();
@@ -169,25 +169,25 @@ namespace Dordebex.Util.Controls
             e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBilinear;
             e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
-            e.Graphics.DrawLine(horizontalPen, new Point(INTERNAL_MARGIN, (Int32)this.Height / 2), new Point(this.Width - INTERNAL_MARGIN, (Int32)this.Height / 2));
+            e.Graphics.DrawLine(horizontalPen, new Point(INTERNAL_MARGIN, this.Height / 2), new Point(this.Width - INTERNAL_MARGIN, this.Height / 2));
 
             Int32 graphicWidth = this.Width - INTERNAL_MARGIN * 2;
-            Single pp = ((Single)this.Value - this.Minimum) / ((Single)this.Maximum - this.Minimum);
+            Single proportion = ((Single)this.Value - this.Minimum) / ((Single)this.Maximum - this.Minimum);
             // Centers the 8-pixel knob on the value's position: a Width of 112 and Value 50 of 0
             // to 100 give 56 - 4 = 52.
-            Int32 knobX = (Int32)(graphicWidth * pp + INTERNAL_MARGIN) - (Int32)CIRCLE_RADIUS / 2;
-            Int32 knobY = (Int32)(this.Height / 2) - CIRCLE_RADIUS / 2;
+            Int32 knobX = (Int32)(graphicWidth * proportion + INTERNAL_MARGIN) - CIRCLE_DIAMETER / 2;
+            Int32 knobY = this.Height / 2 - CIRCLE_DIAMETER / 2;
 
             try
             {
-                Rectangle circle = new Rectangle(knobX, knobY, CIRCLE_RADIUS, CIRCLE_RADIUS);
+                Rectangle circle = new Rectangle(knobX, knobY, CIRCLE_DIAMETER, CIRCLE_DIAMETER);
                 e.Graphics.FillEllipse(circleBrush, circle);
                 e.Graphics.DrawEllipse(circlePen, circle);
 
-                var t = new SolidBrush(circlePen.Color);
-                e.Graphics.DrawString(this.Text, this.Font, t, new PointF(INTERNAL_MARGIN, 0));
-                e.Graphics.DrawString(this.Value.ToString(), this.Font, t, new PointF(INTERNAL_MARGIN, (float)(this.Height / 2 + 1)));
-                t.Dispose();
+                var textBrush = new SolidBrush(circlePen.Color);
+                e.Graphics.DrawString(this.Text, this.Font, textBrush, new PointF(INTERNAL_MARGIN, 0));
+                e.Graphics.DrawString(this.Value.ToString(), this.Font, textBrush, new PointF(INTERNAL_MARGIN, this.Height / 2 + 1));
+                textBrush.Dispose();
             }
             catch { }
         }

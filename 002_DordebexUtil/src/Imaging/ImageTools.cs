@@ -62,25 +62,25 @@ namespace Dordebex.Util.Imaging
             // Get offsets
             int xOffset = 0;
             int yOffset = 0;
-            int returnTo = 0;
+            int squareSide = 0;
 
             // The square's side is the longer side, and the shorter side is centred with the
             // remaining space split evenly. For example, 300x200 gives a 300x300 square with
             // yOffset 50. For 300x201, integer division gives 49.
             if (image.Width > image.Height)
             {
-                returnTo = (int)image.Width;
-                yOffset = (returnTo - image.Height) / 2;
+                squareSide = image.Width;
+                yOffset = (squareSide - image.Height) / 2;
             }
             else
             {
-                returnTo = (int)image.Height;
-                xOffset = (returnTo - image.Width) / 2;
+                squareSide = image.Height;
+                xOffset = (squareSide - image.Width) / 2;
             }
 
 
             //Create an empty image
-            Bitmap outputImage = new Bitmap(returnTo, returnTo, image.PixelFormat);
+            Bitmap outputImage = new Bitmap(squareSide, squareSide, image.PixelFormat);
             // The output copies the source pixel format, so the source must not be in an indexed
             // format, because Graphics.FromImage cannot draw into one.
             Graphics g = Graphics.FromImage(outputImage);
@@ -155,20 +155,19 @@ namespace Dordebex.Util.Imaging
         public static Rectangle GetFillRectangle(Size imageSize, Size canvasSize)
         {
             //Get the sizes of the width and the height
-            float wScale = (float)imageSize.Height / (float)canvasSize.Height;
-            // wScale holds the height ratio and hScale the width ratio. The image is scaled so
-            // that it covers the canvas, overflowing on one axis.
-            float hScale = (float)imageSize.Width / (float)canvasSize.Width;
+            float heightScale = (float)imageSize.Height / (float)canvasSize.Height;
+            // The image is scaled so that it covers the canvas, overflowing on one axis.
+            float widthScale = (float)imageSize.Width / (float)canvasSize.Width;
 
             Rectangle renderRectangle = new Rectangle();
 
             //Determine which side we need to scale by
-            if (wScale > hScale)
+            if (heightScale > widthScale)
             {
                 // For an image that is relatively taller, the width matches the canvas and the
                 // height overflows. For example, a 100x200 image on a 100x100 canvas gives 100x200
                 // with Y = -50.
-                renderRectangle.Height = (int)(imageSize.Height/hScale);
+                renderRectangle.Height = (int)(imageSize.Height/widthScale);
                 renderRectangle.Width = canvasSize.Width;
             }
             else
@@ -176,7 +175,7 @@ namespace Dordebex.Util.Imaging
                 renderRectangle.Height = canvasSize.Height;
                 // For an image that is relatively wider, the height matches the canvas. For
                 // example, a 200x100 image on a 100x100 canvas gives 200x100 with X = -50.
-                renderRectangle.Width = (int)(imageSize.Width/wScale);
+                renderRectangle.Width = (int)(imageSize.Width/heightScale);
             }
 
             //Set the offsets
@@ -233,7 +232,7 @@ namespace Dordebex.Util.Imaging
         /// <param name="shadowSize">Size of shadow to draw</param>
         /// <param name="shadowFade">Gradient setting of how fast to transition from inner color to outer color</param>
         /// <param name="dropStyle">ShadowStyle enumeration that allows the user to choose a shadow style</param>
-        public static void DrawDropShadow(Graphics grf, Color shadowInnerColor, Color shadowOuterColor, Point shadowLocation, Size shadowSize, float shadowFade, Dordebex.Util.Imaging.ShadowStyle dropStyle)
+        public static void DrawDropShadow(Graphics grf, Color shadowInnerColor, Color shadowOuterColor, Point shadowLocation, Size shadowSize, float shadowFade, ShadowStyle dropStyle)
         {
             
             //Variables to be initialized from the case statement. Incomplete definitions must be initialized before hand

@@ -66,22 +66,21 @@ namespace Garbera.Updater
 
             // Step 1: see if there is a local auto update file
             //      if not, create a new one
-            AutoUpdate localeUpdateInfo = Deserialize(localUpdateFilename);
-            if (localeUpdateInfo == null)
+            AutoUpdate localUpdateInfo = Deserialize(localUpdateFilename);
+            if (localUpdateInfo == null)
             {
                 Console.WriteLine("Local update is null");
 
-                localeUpdateInfo = new AutoUpdate();
+                localUpdateInfo = new AutoUpdate();
 
                 // set the last access date to daysBetweenChecks past the limit so that it will check for an update
-                DateTime newDate = DateTime.Today.Subtract(new TimeSpan(daysBetweenChecks + 1, 0, 0, 0));
-                localeUpdateInfo.LastCheck = newDate;
+                localUpdateInfo.LastCheck = DateTime.Today.Subtract(new TimeSpan(daysBetweenChecks + 1, 0, 0, 0));
             }
 
             // Step 2: if the current setting does not allow checking for updates 
             //      (it checks days since Last Check)
             //      return
-            DateTime whenYouCanCheckNext = localeUpdateInfo.LastCheck.AddDays(daysBetweenChecks);
+            DateTime whenYouCanCheckNext = localUpdateInfo.LastCheck.AddDays(daysBetweenChecks);
             if (DateTime.Compare(whenYouCanCheckNext, DateTime.Today) > 0)
                 return;
 
@@ -98,7 +97,7 @@ namespace Garbera.Updater
 
             // Step 4: compare the version numbers
             //      and if the remote version is not HIGHER than skip version toss it
-            if (remoteUpdateVersionInfo.Version != localeUpdateInfo.SkipVersion && localVersion.CompareTo(remoteUpdateVersionInfo) < 0)
+            if (remoteUpdateVersionInfo.Version != localUpdateInfo.SkipVersion && localVersion.CompareTo(remoteUpdateVersionInfo) < 0)
             {
                 // Step 5: if they are different, call user with messageform
                 //      if they allow, go to the product URL
@@ -126,15 +125,15 @@ namespace Garbera.Updater
 
                     case DialogResult.Ignore:
                         // set the skip version
-                        localeUpdateInfo.SkipVersion = remoteUpdateVersionInfo.Version;
+                        localUpdateInfo.SkipVersion = remoteUpdateVersionInfo.Version;
                         break;
                 }
             }
 
             // step 6: update the info in the auto update file
-            localeUpdateInfo.LastCheck = DateTime.Today;
+            localUpdateInfo.LastCheck = DateTime.Today;
 
-            localeUpdateInfo.Serialize(localUpdateFilename);
+            localUpdateInfo.Serialize(localUpdateFilename);
         }
 
         public bool Save(string filename)
@@ -206,8 +205,7 @@ namespace Garbera.Updater
             {
                 reader = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
-                XmlSerializer mySerializer = null;
-                mySerializer = new XmlSerializer(typeof(AutoUpdate));
+                XmlSerializer mySerializer = new XmlSerializer(typeof(AutoUpdate));
                 updateInfo = (AutoUpdate)mySerializer.Deserialize(reader);
             }
             catch (Exception)

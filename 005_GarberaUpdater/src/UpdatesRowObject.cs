@@ -53,12 +53,10 @@ namespace Garbera.Updater
 
         public override string ToString()
         {
-            string stringForOutput = m_Domain + delim + m_Product + delim +
+            return m_Domain + delim + m_Product + delim +
                 m_InstallID.ToString("MM/dd/yyyy HH:mm:ss") + delim + m_Version + delim +
                 m_CheckDate.ToString("MM/dd/yyyy HH:mm:ss") + delim + m_RegisteredUserID + delim +
                 m_DownloadSource;
-
-            return stringForOutput;
         }
 
 

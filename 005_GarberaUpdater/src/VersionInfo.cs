@@ -160,8 +160,7 @@ namespace Garbera.Updater
                     reader = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 }
 
-                XmlSerializer mySerializer = null;
-                mySerializer = new XmlSerializer(typeof(VersionInfo));
+                XmlSerializer mySerializer = new XmlSerializer(typeof(VersionInfo));
                 versionInfo = (VersionInfo)mySerializer.Deserialize(reader);
             }
             catch

@@ -264,14 +264,14 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                     m_FlickrSettings.TagKeywords = keywords; // store this on the settings
 
                     // search using tags
-                    Photos searchResults2 = null;
+                    Photos tagResults = null;
                     try
                     {
                         if (WebFunctions.IsConnectedToInternet())
                         {
                             // All tags go into one search that matches any of them, which gives a
                             // single collection named after the whole keyword string.
-                            searchResults2 = flickr.PhotosSearch(parsedKeywords.ToArray(), TagMode.AnyTag, "", Properties.Settings.Default.MaxWebCachedImages, 1);
+                            tagResults = flickr.PhotosSearch(parsedKeywords.ToArray(), TagMode.AnyTag, "", Properties.Settings.Default.MaxWebCachedImages, 1);
                         }
                     }
                     catch (Exception e)
@@ -282,8 +282,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
 
                     // Offline or failed (no results), the folder of earlier searches is still found
                     // and counted, with nothing to download.
-                    m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), searchResults2);
-                    if (searchResults2 == null)
+                    m_PhotoCollections.Add("Tags/" + FileSystemFunctions.ReplaceIllegalFilenameCharacters(keywords, "_"), tagResults);
+                    if (tagResults == null)
                     {
                         m_TotalPhotos = LoadAvailableFilenames().Count;
                     }

@@ -139,11 +139,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             }
 
             // Select randomly
-            int fieldIndex = rand.Next(0, m_Filenames.Count);
+            int selectedIndex = rand.Next(0, m_Filenames.Count);
             // Get name
-            string filename = m_Filenames[fieldIndex];
+            string filename = m_Filenames[selectedIndex];
             // Remove name
-            m_Filenames.RemoveAt(fieldIndex);
+            m_Filenames.RemoveAt(selectedIndex);
 
             return (filename);
         }
@@ -190,7 +190,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
                 tempImage.Dispose();
 
                 RenderedImageInfo retval = new RenderedImageInfo();
-                retval.image = (Image)theBitmap;
+                retval.image = theBitmap;
                 retval.data = filename;
                 return retval;
             }

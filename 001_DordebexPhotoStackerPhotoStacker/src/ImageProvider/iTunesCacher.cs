@@ -112,25 +112,25 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             // Each pick removes the name from the list, so a cycle shows every cached album once
             // before Reset refills it; an empty list throws.
             string filename = GetNextFilename();
-            Bitmap retval1 = null;
+            Bitmap originalImage = null;
 
             try
             {
                 // Image.FromFile keeps the file open until disposal, so the source bitmap is
                 // disposed once the decorated copy exists.
-                retval1 = (Bitmap)Image.FromFile(filename);
-                Bitmap retval2 = ImageDecorator.GetDecoratedPicture(retval1, pictureSourceSettings,
+                originalImage = (Bitmap)Image.FromFile(filename);
+                Bitmap decoratedImage = ImageDecorator.GetDecoratedPicture(originalImage, pictureSourceSettings,
                     arrangementInfo);
-                retval1.Dispose();
+                originalImage.Dispose();
                 RenderedImageInfo retval = new RenderedImageInfo();
-                retval.image = (Image)retval2;
+                retval.image = decoratedImage;
                 retval.data = filename;
                 return retval;
             }
             catch (Exception ex)
             {
                 log.Error("Error getting image", ex);
-                if (retval1 != null) retval1.Dispose();
+                if (originalImage != null) originalImage.Dispose();
             }
             // A load or decoration failure yields null rather than an exception, and the filename
             // is already consumed from the list.
@@ -416,11 +416,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerLib.ImageProvider
             }
 
             // Select randomly
-            int fieldIndex = rand.Next(0, m_Filenames.Count);
+            int selectedIndex = rand.Next(0, m_Filenames.Count);
             // Get name
-            string filename = m_Filenames[fieldIndex];
+            string filename = m_Filenames[selectedIndex];
             // Remove name
-            m_Filenames.RemoveAt(fieldIndex);
+            m_Filenames.RemoveAt(selectedIndex);
 
             return (filename);
         }

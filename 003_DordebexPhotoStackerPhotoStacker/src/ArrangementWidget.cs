@@ -225,21 +225,21 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			}
 
 
-			Image i = null; 
+			Image icon = null;
 			switch (e.Index)
 			{
 				case 0:
-					i = Resources.scattered_icon16;
+					icon = Resources.scattered_icon16;
 					break;
 				case 1:
-					i = Resources.tiled_icon16;
+					icon = Resources.tiled_icon16;
 					break;
 			}
 
 
 			// The icon fills a 13x13 box with a 1 px inset; the text starts at x=17, leaving a
 			// small gap after it.
-			e.Graphics.DrawImage(i, new Rectangle(e.Bounds.X + 1, e.Bounds.Y + 1, 13, 13));
+			e.Graphics.DrawImage(icon, new Rectangle(e.Bounds.X + 1, e.Bounds.Y + 1, 13, 13));
 
 			string text = cbo.Items[e.Index].ToString();
 

@@ -34,7 +34,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 		private OpenFileDialog ofd;
 		private Bitmap m_PictureThumbnail;
 		private Bitmap m_TileThumbnail;
-		private CustomTrackBar customTrackBar1;
+		private CustomTrackBar trkPictureOpacity;
 		private Panel pnlTileProperties;
 		private ClickPanel pnlTileDisplay;
 		#region "Constructor"
@@ -89,9 +89,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			
 			this.SetHeaderText("Background");
 			
-			customTrackBar1.Text = "Opacity";
+			trkPictureOpacity.Text = "Opacity";
 			// Stored opacity runs 0 to 1 and the track bar 0 to 100, e.g. 0.35 shows as 35.
-			customTrackBar1.Value = (int)(m_Settings.PictureOpacity * 100);
+			trkPictureOpacity.Value = (int)(m_Settings.PictureOpacity * 100);
 			this.ChangeBackgroundPicture(m_Settings.BackgroundPicture);
 			
 			// Fills in the installed default tile before the tile thumbnail is loaded from it.
@@ -131,7 +131,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			this.pnlColorDisplay = new Dordebex.PhotoStacker.PhotoStackerGUI.ClickPanel();
 			this.cld = new System.Windows.Forms.ColorDialog();
 			this.pnlPictureProperties = new System.Windows.Forms.Panel();
-			this.customTrackBar1 = new Dordebex.Util.Controls.CustomTrackBar();
+			this.trkPictureOpacity = new Dordebex.Util.Controls.CustomTrackBar();
 			this.pnlPictureDisplay = new Dordebex.PhotoStacker.PhotoStackerGUI.ClickPanel();
 			this.ofd = new System.Windows.Forms.OpenFileDialog();
 			this.pnlTileProperties = new System.Windows.Forms.Panel();
@@ -178,27 +178,27 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			// pnlPictureProperties
 			// 
 			this.pnlPictureProperties.BackColor = System.Drawing.Color.Transparent;
-			this.pnlPictureProperties.Controls.Add(this.customTrackBar1);
+			this.pnlPictureProperties.Controls.Add(this.trkPictureOpacity);
 			this.pnlPictureProperties.Controls.Add(this.pnlPictureDisplay);
 			this.pnlPictureProperties.Location = new System.Drawing.Point(24, 63);
 			this.pnlPictureProperties.Name = "pnlPictureProperties";
 			this.pnlPictureProperties.Size = new System.Drawing.Size(165, 124);
 			this.pnlPictureProperties.TabIndex = 3;
 			// 
-			// customTrackBar1
+			// trkPictureOpacity
 			// 
-			this.customTrackBar1.BackColor = System.Drawing.Color.Transparent;
-			this.customTrackBar1.Font = new System.Drawing.Font("Microsoft Sans Serif", 6F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.customTrackBar1.Increment = 5;
-			this.customTrackBar1.Location = new System.Drawing.Point(16, 103);
-			this.customTrackBar1.Maximum = 100;
-			this.customTrackBar1.Minimum = 0;
-			this.customTrackBar1.Name = "customTrackBar1";
-			this.customTrackBar1.Size = new System.Drawing.Size(133, 19);
-			this.customTrackBar1.TabIndex = 1;
-			this.customTrackBar1.Value = 50;
-			this.customTrackBar1.ScrollValue += new System.Windows.Forms.ScrollEventHandler(this.customTrackBar1_ScrollValue);
-			this.customTrackBar1.MouseUp += new System.Windows.Forms.MouseEventHandler(this.CustomTrackBar1MouseUp);
+			this.trkPictureOpacity.BackColor = System.Drawing.Color.Transparent;
+			this.trkPictureOpacity.Font = new System.Drawing.Font("Microsoft Sans Serif", 6F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.trkPictureOpacity.Increment = 5;
+			this.trkPictureOpacity.Location = new System.Drawing.Point(16, 103);
+			this.trkPictureOpacity.Maximum = 100;
+			this.trkPictureOpacity.Minimum = 0;
+			this.trkPictureOpacity.Name = "trkPictureOpacity";
+			this.trkPictureOpacity.Size = new System.Drawing.Size(133, 19);
+			this.trkPictureOpacity.TabIndex = 1;
+			this.trkPictureOpacity.Value = 50;
+			this.trkPictureOpacity.ScrollValue += new System.Windows.Forms.ScrollEventHandler(this.trkPictureOpacity_ScrollValue);
+			this.trkPictureOpacity.MouseUp += new System.Windows.Forms.MouseEventHandler(this.trkPictureOpacity_MouseUp);
 			// 
 			// pnlPictureDisplay
 			// 
@@ -355,15 +355,15 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 			}
 		}
 		
-		private void customTrackBar1_ScrollValue(object sender, ScrollEventArgs e) {
+		private void trkPictureOpacity_ScrollValue(object sender, ScrollEventArgs e) {
 			// Dragging only updates the preview; the save and DataChanged wait for the mouse
 			// release.
-			this.m_Settings.PictureOpacity = (float)customTrackBar1.Value/100;
+			this.m_Settings.PictureOpacity = (float)trkPictureOpacity.Value/100;
 			pnlPictureDisplay.Invalidate();
 		}
 		
-		private void CustomTrackBar1MouseUp(object sender, MouseEventArgs e) {
-			this.m_Settings.PictureOpacity = (float)this.customTrackBar1.Value/100;
+		private void trkPictureOpacity_MouseUp(object sender, MouseEventArgs e) {
+			this.m_Settings.PictureOpacity = (float)this.trkPictureOpacity.Value/100;
 			this.pnlPictureDisplay.Invalidate();
 			this.SetDataChanged();
 		}

@@ -20,7 +20,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         private bool isClicked;
         private float hoverOpacity;
         private float normalOpacity = 1f;
-        private float enabledOpacity = 0.5f;
+        private float disabledOpacity = 0.5f;
         private bool isFading;
         private bool isHovering;
 
@@ -112,10 +112,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
         private void FadeEnabledOut()
         {
-            enabledOpacity = 1f;
+            disabledOpacity = 1f;
             for (int i = 0; i < 10; i++)
             {
-                enabledOpacity -= 0.05f;
+                disabledOpacity -= 0.05f;
                 this.Refresh();
                 Thread.Sleep(20);
             }
@@ -211,9 +211,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                 }
                 else
                 {
-                    // Disabled buttons draw only the image at enabledOpacity (0.5 unless changed),
+                    // Disabled buttons draw only the image at disabledOpacity (0.5 unless changed),
                     // with no text.
-                    ImageTools.DrawImageTransparent(g, WidgetImage, rect, enabledOpacity);
+                    ImageTools.DrawImageTransparent(g, WidgetImage, rect, disabledOpacity);
                 }
             }
         }

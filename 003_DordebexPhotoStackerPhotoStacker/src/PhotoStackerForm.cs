@@ -39,7 +39,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         private CircularList m_WidgetCircle;
         
         /// <summary>
-        /// While true, both slide methods return at once. Form1_Load clears it only after the
+        /// While true, both slide methods return at once. PhotoStackerForm_Load clears it only after the
         /// controls are placed and the animation strips exist.
         /// </summary>
         private bool loading = true;
@@ -48,7 +48,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
         /// <summary>
         /// Always 0 or 1 once sliding starts; it picks one of the two strips in m_AnimateImages.
-        /// Form1_Load resets it to 0, so this starting value is not used for the first slide.
+        /// PhotoStackerForm_Load resets it to 0, so this starting value is not used for the first slide.
         /// </summary>
         private int slideIndex = 1;
         private int leftIndex = 0;
@@ -127,7 +127,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             log.Debug("Form created");
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void PhotoStackerForm_Load(object sender, EventArgs e)
         {
             log.Debug("Loading PhotoStackerForm");
             WindowState = FormWindowState.Maximized;
@@ -150,7 +150,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             }
         }
 
-        private void Form1_Closed(object sender, EventArgs e)
+        private void PhotoStackerForm_Closed(object sender, EventArgs e)
         {
             // Pro users are never prompted. Unlicensed users only get their time stamped, so a
             // user who later becomes Basic waits more than 10 days from that stamp.
@@ -212,10 +212,10 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         {
             log.Debug("ArrangeElements called");
 
-            // This is the top-left corner of the skin frame centred in the form, not its centre.
+            // This is the top-left corner of the skin frame centred in the form.
             // Example: form width 1920 and base width 900 give x = 510. Every skin location below
             // is an offset from this corner.
-            Point frameCenter = new Point(
+            Point frameCorner = new Point(
                 (Width - skin.Base.Width)/2,
                 (Height - skin.Base.Height)/2);
 
@@ -225,60 +225,60 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             pnlWidgets.Width = WIDGET_AREA_WIDTH;
             pnlWidgets.Height = WIDGET_AREA_HEIGHT;
 
-            Point loc = frameCenter;
+            Point loc = frameCorner;
             loc.Offset(skin.WidgetPanelLocation);
             pnlWidgets.Location = loc;
             pnlWidgets.SendToBack();
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.CloseButtonLocation);
             btnClose.Location = loc;
             btnClose.Size = btnClose.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.GenerateButtonLocation);
             btnGenerate.Location = loc;
             btnGenerate.Size = btnGenerate.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.SaveButtonLocation);
             btnSave.Location = loc;
             btnSave.Size = btnSave.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.FullScreenButtonLocation);
             btnFullScreen.Location = loc;
             btnFullScreen.Size = btnFullScreen.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.HelpButtonLocation);
             btnHelp.Location = loc;
             btnHelp.Size = btnHelp.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.LeftButtonLocation);
             btnLeft.Location = loc;
             btnLeft.Size = btnLeft.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.MinimizeButtonLocation);
             btnMinimize.Location = loc;
             btnMinimize.Size = btnMinimize.WidgetImage.Size;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.RightButtonLocation);
             btnRight.Location = loc;
             btnRight.Size = btnRight.WidgetImage.Size;
 
             progressbar.Size = skin.ProgressBarSize;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.ProgressBarLocation);
             progressbar.Location = loc;
 
             lblStatus.Size = skin.StatusLabelSize;
 
-            loc = frameCenter;
+            loc = frameCorner;
             loc.Offset(skin.StatusLabelLocation);
             lblStatus.Location = loc;
         }
@@ -308,12 +308,12 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         /// </summary>
         private bool MouseIsWithinInterface(Point location)
         {
-            Point frameCenter = new Point(
+            Point frameCorner = new Point(
                 (Width - skin.Base.Width)/2,
                 (Height - skin.Base.Height)/2);
             Size frameSize = skin.Base.Size;
 
-            Rectangle frame = new Rectangle(frameCenter.X, frameCenter.Y, frameSize.Width, frameSize.Height); 
+            Rectangle frame = new Rectangle(frameCorner.X, frameCorner.Y, frameSize.Width, frameSize.Height); 
 
             return frame.Contains(location.X, location.Y);
         }
@@ -581,8 +581,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             TimerSettings timerSettings = (TimerSettings)PhotoStackerController.LoadSettings(SettingsType.Timer);
             timerWidget1.LoadSettings(timerSettings);
 
-            UserSettings displaySettings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.User);
-            userSettingsWidget1.LoadSettings(displaySettings);
+            UserSettings userSettings = (UserSettings)PhotoStackerController.LoadSettings(SettingsType.User);
+            userSettingsWidget1.LoadSettings(userSettings);
 
             arrangementWidget1.AddWidgetListener(pictureSourceWidget1);
             arrangementWidget1.AddWidgetListener(noZoneWidget1);
@@ -669,17 +669,17 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
             int startX = 0;
             int x = 0;
-            int total = 58;
+            int step = 58;
             int delay = 10;
 
             // 12 steps of 58 px reach x = -638, and the final draw snaps to -642. Steps 0 to 10
             // sleep 10 ms and step 11 sleeps 20 ms, so the UI thread is blocked for about 130 ms.
             for (int i = 0; i < ANIMATE_SPEED; i++)
             {
-                x = startX - i * total;
+                x = startX - i * step;
                 g.DrawImage(bitmap, new Point(x, 0));
                 System.Threading.Thread.Sleep(delay);
-                if (i > 9.6)
+                if (i >= 10)
                     delay *= 2;
             }
             x = -WIDGET_AREA_WIDTH;
@@ -740,15 +740,15 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
 
             int startX = -WIDGET_AREA_WIDTH;
             int x = 0;
-            int total = 58;
+            int step = 58;
             int delay = 10;
 
             for (int i = 0; i < ANIMATE_SPEED; i++)
             {
-                x = startX + i * total;
+                x = startX + i * step;
                 g.DrawImage(bitmap, new Point(x, 0));
                 System.Threading.Thread.Sleep(delay);
-                if (i > 9.6)
+                if (i >= 10)
                     delay *= 2;
             }
             x = 0;
@@ -811,12 +811,12 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             }
         }
 
-        private void rightButtonWidget_Click(object sender, EventArgs e)
+        private void btnRight_Click(object sender, EventArgs e)
         {
             SlideWidgetsLeft();
         }
 
-        private void leftButtonWidget_Click(object sender, EventArgs e)
+        private void btnLeft_Click(object sender, EventArgs e)
         {
             SlideWidgetsRight();
         }
@@ -1211,7 +1211,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             this.btnLeft.WidgetClickImage = global::Dordebex.PhotoStacker.PhotoStackerGUI.Properties.DefaultSkin.LeftDown;
             this.btnLeft.WidgetHoverImage = global::Dordebex.PhotoStacker.PhotoStackerGUI.Properties.DefaultSkin.LeftOver;
             this.btnLeft.WidgetImage = global::Dordebex.PhotoStacker.PhotoStackerGUI.Properties.DefaultSkin.LeftUp;
-            this.btnLeft.Click += new System.EventHandler(this.leftButtonWidget_Click);
+            this.btnLeft.Click += new System.EventHandler(this.btnLeft_Click);
             this.btnLeft.Size = btnLeft.WidgetImage.Size;
             // 
             // btnRight
@@ -1224,7 +1224,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             this.btnRight.WidgetClickImage = global::Dordebex.PhotoStacker.PhotoStackerGUI.Properties.DefaultSkin.RightDown;
             this.btnRight.WidgetHoverImage = global::Dordebex.PhotoStacker.PhotoStackerGUI.Properties.DefaultSkin.RightOver;
             this.btnRight.WidgetImage = global::Dordebex.PhotoStacker.PhotoStackerGUI.Properties.DefaultSkin.RightUp;
-            this.btnRight.Click += new System.EventHandler(this.rightButtonWidget_Click);
+            this.btnRight.Click += new System.EventHandler(this.btnRight_Click);
             // 
             // pnlPhoto
             // 
@@ -1263,8 +1263,8 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             this.FormBorderStyle = ((FormBorderStyle)(FormBorderStyle.None));
             this.Name = "PhotoStackerForm";
             this.Text = "PhotoStacker";
-            this.Load += new System.EventHandler(this.Form1_Load);
-            this.Closed += new System.EventHandler(this.Form1_Closed);
+            this.Load += new System.EventHandler(this.PhotoStackerForm_Load);
+            this.Closed += new System.EventHandler(this.PhotoStackerForm_Closed);
             this.MouseMove += new MouseEventHandler(MouseMoveHandler);
             this.MouseClick += new MouseEventHandler(MouseClickHandler);
             this.MouseDoubleClick += new MouseEventHandler(MouseDoubleClickHandler);

@@ -31,7 +31,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         private const string ITUNES_EXTRACTING_MESSAGE = "Extracting art from iTunes...";
         private const string ITUNES_FIRST_USE_MESSAGE = "Opening iTunes for first use...";
 
-        private Dordebex.PhotoStacker.PhotoStackerLib.Settings.PictureSourceSettings m_Settings = new Dordebex.PhotoStacker.PhotoStackerLib.Settings.PictureSourceSettings();
+        private PictureSourceSettings m_Settings = new PictureSourceSettings();
 
         private ComboBox cboPictureSource;
 
@@ -166,9 +166,9 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                 throw new System.ArgumentException("Setting cannot be null");
             }
 
-            if (settings is Dordebex.PhotoStacker.PhotoStackerLib.Settings.PictureSourceSettings)
+            if (settings is PictureSourceSettings)
             {
-                m_Settings = (Dordebex.PhotoStacker.PhotoStackerLib.Settings.PictureSourceSettings)settings;
+                m_Settings = (PictureSourceSettings)settings;
             }
             else
             {
@@ -197,19 +197,19 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             // panes are left as they are.
             switch (m_Settings.SourceType)
             {
-                case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Local:
+                case SourceType.Local:
                     cboPictureSource.SelectedIndex = 0;
                     break;
 
-                case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr:
+                case SourceType.Flickr:
                     cboPictureSource.SelectedIndex = 3;
                     break;
 
-                case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa:
+                case SourceType.Picasa:
                     cboPictureSource.SelectedIndex = 2;
                     break;
 
-                case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.iTunes:
+                case SourceType.iTunes:
                     cboPictureSource.SelectedIndex = 1;
                     break;
             }
@@ -231,7 +231,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
         public int GetAvailablePictureCount()
         {
             int count = PhotoStackerController.GetImageManager().GetAvailableImageCount();
-            if (m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr || m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa)
+            if (m_Settings.SourceType == SourceType.Flickr || m_Settings.SourceType == SourceType.Picasa)
             {
                 count = PhotoStackerController.GetImageManager().GetAvailableCachedCount();
             }
@@ -579,11 +579,11 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             switch (text)
             {
                 case "My Computer":
-                    img = Dordebex.PhotoStacker.PhotoStackerGUI.Properties.Resources.my_computer_icon16;
+                    img = Properties.Resources.my_computer_icon16;
                     textBrush = Brushes.Black;
                     break;
                 case "iTunes":
-                    img = Dordebex.PhotoStacker.PhotoStackerGUI.Properties.Resources.itunes_icon16;
+                    img = Properties.Resources.itunes_icon16;
                     // iTunes is greyed out when either the license or the local install is
                     // missing. Picasa and Flickr depend on the license only.
                     if (iTunesAvailable && iTunesAllowed)
@@ -596,7 +596,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                     }
                     break;
                 case "Picasa":
-                    img = Dordebex.PhotoStacker.PhotoStackerGUI.Properties.Resources.picasa_icon16;
+                    img = Properties.Resources.picasa_icon16;
                     if (picasaAllowed)
                     {
                         textBrush = Brushes.Black;
@@ -607,7 +607,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                     }
                     break;
                 case "Flickr":
-                    img = Dordebex.PhotoStacker.PhotoStackerGUI.Properties.Resources.flickr_icon16;
+                    img = Properties.Resources.flickr_icon16;
                     if (flickrAllowed)
                     {
                         textBrush = Brushes.Black;
@@ -674,7 +674,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                     pnliTunesProperties.Visible = false;
                     pnlFlickrProperties.Visible = false;
                     pnlPicasaProperties.Visible = false;
-                    m_Settings.SourceType = Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Local;
+                    m_Settings.SourceType = SourceType.Local;
                     break;
                 case "Flickr":
                     // A blocked source falls back to My Computer. Setting SelectedIndex to 0
@@ -697,7 +697,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                         pnlPicasaProperties.Visible = false;
                         pnlFlickrProperties.Visible = true;
 
-                        m_Settings.SourceType = Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr;
+                        m_Settings.SourceType = SourceType.Flickr;
 
                         log.Debug("Flickr source type: " + m_Settings.FlickrSourceSettings.SourceType);
                         // These indices must match cboFlickrType.Items: Tags 0, Groups 1, People
@@ -705,13 +705,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                         // cboFlickrType_SelectedIndexChanged.
                         switch (m_Settings.FlickrSourceSettings.SourceType)
                         {
-                            case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.FlickrSourceType.Groups:
+                            case FlickrSourceType.Groups:
                                 cboFlickrType.SelectedIndex = 1;
                                 break;
-                            case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.FlickrSourceType.People:
+                            case FlickrSourceType.People:
                                 cboFlickrType.SelectedIndex = 2;
                                 break;
-                            case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.FlickrSourceType.Tags:
+                            case FlickrSourceType.Tags:
                                 cboFlickrType.SelectedIndex = 0;
                                 break;
                         }
@@ -738,7 +738,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                         pnliTunesProperties.Visible = true;
                         pnlFlickrProperties.Visible = false;
                         pnlPicasaProperties.Visible = false;
-                        m_Settings.SourceType = Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.iTunes;
+                        m_Settings.SourceType = SourceType.iTunes;
                         // It rebuilds the image manager and saves the settings itself; a second
                         // rebuild below would stop an extraction that it started.
                         CheckForFirstiTunesRun();
@@ -761,15 +761,15 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
                         pnlFlickrProperties.Visible = false;
                         pnlPicasaProperties.Visible = true;
 
-                        m_Settings.SourceType = Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa;
+                        m_Settings.SourceType = SourceType.Picasa;
 
                         // These indices must match cboPicasaType.Items: Tags 0, People 1.
                         switch (m_Settings.PicasaSourceSettings.SourceType)
                         {
-                            case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.PicasaSourceType.People:
+                            case PicasaSourceType.People:
                                 cboPicasaType.SelectedIndex = 1;
                                 break;
-                            case Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.PicasaSourceType.Tags:
+                            case PicasaSourceType.Tags:
                                 cboPicasaType.SelectedIndex = 0;
                                 break;
                         }
@@ -820,7 +820,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             // monitoring, or by the iTunes check just below.
             PhotoStackerController.SetImageManager(m_Settings, beginCaching);
 
-            if (m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.iTunes && iTunesIsRunning())
+            if (m_Settings.SourceType == SourceType.iTunes && iTunesIsRunning())
             {
                 StartiTunesMonitor();
             }
@@ -828,13 +828,13 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             // Default count is what is already cached. It is replaced by the remote total only
             // right after a Flickr or Picasa search.
             int count = PhotoStackerController.GetImageManager().GetAvailableCachedCount();
-            if (m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr && beginCaching == true)
+            if (m_Settings.SourceType == SourceType.Flickr && beginCaching == true)
             {
                 flickrAvailableCount = PhotoStackerController.GetImageManager().GetAvailableImageCount();
                 count = flickrAvailableCount;
                 availableSuffix = "at Flickr";
             }
-            else if (m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa && beginCaching == true)
+            else if (m_Settings.SourceType == SourceType.Picasa && beginCaching == true)
             {
                 picasaAvailableCount = PhotoStackerController.GetImageManager().GetAvailableImageCount();
                 count = picasaAvailableCount;
@@ -857,7 +857,7 @@ namespace Dordebex.PhotoStacker.PhotoStackerGUI
             log.Debug("Setting available message for count " + count + ", internet?: " + WebFunctions.IsConnectedToInternet());
             // "(No Internet)" appears only for a zero count on a web source. A cached count above
             // zero is still shown when offline.
-            if (count == 0 && (m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr || m_Settings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa))
+            if (count == 0 && (m_Settings.SourceType == SourceType.Flickr || m_Settings.SourceType == SourceType.Picasa))
             {
                 if(!WebFunctions.IsConnectedToInternet()){
                     message = "(No Internet)";

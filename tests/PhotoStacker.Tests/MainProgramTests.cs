@@ -426,11 +426,11 @@ namespace PhotoStacker.Tests
                 List<string> first = new List<string> { "pictureSourceWidget1", "arrangementWidget1", "backgroundWidget1" };
                 List<string> second = new List<string> { "noZoneWidget1", "timerWidget1", "userSettingsWidget1" };
                 Assert.Equal(first, Page(form));
-                Gui.Click(form, "rightButtonWidget_Click");
+                Gui.Click(form, "btnRight_Click");
                 Assert.Equal(second, Page(form));
-                Gui.Click(form, "rightButtonWidget_Click");
+                Gui.Click(form, "btnRight_Click");
                 Assert.Equal(first, Page(form));
-                Gui.Click(form, "leftButtonWidget_Click");
+                Gui.Click(form, "btnLeft_Click");
                 Assert.Equal(second, Page(form));
 
                 // The hover image stays once the mouse has entered a button.

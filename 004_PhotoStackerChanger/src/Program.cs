@@ -53,7 +53,7 @@ namespace PhotoStackerChanger
             tManager.Start();
 
             // Creating invisible form
-            Form1 f = new Form1();
+            TimerForm f = new TimerForm();
             // Opacity 0 keeps the window unseen while its message loop still runs.
             f.Opacity = 0.0f;   // Invisible
             f.ShowDialog();

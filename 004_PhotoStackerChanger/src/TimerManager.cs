@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Timers;
 using log4net;
 using Dordebex.PhotoStacker.PhotoStackerLib;
+using Dordebex.PhotoStacker.PhotoStackerLib.Arrangement;
+using Dordebex.PhotoStacker.PhotoStackerLib.PictureSource;
 using Dordebex.PhotoStacker.PhotoStackerLib.Settings;
 using Garbera.Util;
 
@@ -180,14 +182,13 @@ namespace PhotoStackerChanger
             // 0 gives Scattered and 1 gives Tiled, each with an even chance.
             int layout = rand.Next( 0, 2 );
             if( layout == 0 )
-               arrangementSettings.LayoutStyle = Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Scattered;
+               arrangementSettings.LayoutStyle = LayoutStyle.Scattered;
             else
-               arrangementSettings.LayoutStyle = Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Tiled;
+               arrangementSettings.LayoutStyle = LayoutStyle.Tiled;
 
             // Setting up the ArrangementSettings
-            int availableCount;
-            availableCount = PhotoStackerController.GetImageManager().GetAvailableImageCount();
-            if ( pictureSettings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Flickr || pictureSettings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.Picasa )
+            int availableCount = PhotoStackerController.GetImageManager().GetAvailableImageCount();
+            if ( pictureSettings.SourceType == SourceType.Flickr || pictureSettings.SourceType == SourceType.Picasa )
                availableCount = PhotoStackerController.GetImageManager().GetAvailableCachedCount();
             // Caps the picture count at 200 however many images are available.
             if ( availableCount > 200 )
@@ -199,7 +200,7 @@ namespace PhotoStackerChanger
             int pictureCount = rand.Next( 10, availableCount + 1 );    // includes 10 to availableCount
             arrangementSettings.PictureCount = pictureCount;
 
-            if ( arrangementSettings.LayoutStyle == Dordebex.PhotoStacker.PhotoStackerLib.Arrangement.LayoutStyle.Tiled )
+            if ( arrangementSettings.LayoutStyle == LayoutStyle.Tiled )
             {
                // Tiled layouts take their size from the count; scattered layouts use 100 to 240.
                arrangementSettings.PictureSize = ArrangementSettings.GetTiledPictureSizeFromCount( pictureCount );
@@ -228,7 +229,7 @@ namespace PhotoStackerChanger
             }
 
             // iTunes Cover Settings
-            if( pictureSettings.SourceType == Dordebex.PhotoStacker.PhotoStackerLib.PictureSource.SourceType.iTunes )
+            if( pictureSettings.SourceType == SourceType.iTunes )
             {
                // Half the time CD cases are included; of those, one in three also allows empty
                // cases.

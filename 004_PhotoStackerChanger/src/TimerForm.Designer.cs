@@ -1,6 +1,6 @@
 namespace PhotoStackerChanger
 {
-    partial class Form1
+    partial class TimerForm
     {
         /// <summary>
         /// Required designer variable.
@@ -42,7 +42,7 @@ namespace PhotoStackerChanger
             this.pictureBox1.TabStop = false;
             this.pictureBox1.Visible = false;
             // 
-            // Form1
+            // TimerForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -50,13 +50,13 @@ namespace PhotoStackerChanger
             this.ClientSize = new System.Drawing.Size(292, 266);
             this.Controls.Add(this.pictureBox1);
             this.MaximizeBox = false;
-            this.Name = "Form1";
+            this.Name = "TimerForm";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.Text = "Timer";
             this.Visible = false;
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.SizeChanged += new System.EventHandler(this.Form1_SizeChanged);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.TimerForm_FormClosing);
+            this.SizeChanged += new System.EventHandler(this.TimerForm_SizeChanged);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
 

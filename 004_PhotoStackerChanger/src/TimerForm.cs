@@ -9,12 +9,12 @@ using Garbera.Util;
 
 namespace PhotoStackerChanger
 {
-    public partial class Form1 : BasePhotoStackerForm
+    public partial class TimerForm : BasePhotoStackerForm
     {
 
         #region Constructor
 
-        public Form1()
+        public TimerForm()
         {
             InitializeComponent();
         }
@@ -82,7 +82,7 @@ namespace PhotoStackerChanger
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Form1_FormClosing( object sender, FormClosingEventArgs e )
+        private void TimerForm_FormClosing( object sender, FormClosingEventArgs e )
         {
             // Only Windows shutdown and Task Manager may close the form. Every other close is
             // cancelled and the form hidden, so ShowDialog in Main keeps blocking.
@@ -103,7 +103,7 @@ namespace PhotoStackerChanger
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Form1_SizeChanged( object sender, EventArgs e )
+        private void TimerForm_SizeChanged( object sender, EventArgs e )
         {
             // Keeps the form at its designer size. Setting Size raises SizeChanged again, but with
             // the same size nothing further changes.
